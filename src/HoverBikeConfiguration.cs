@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class HoverBikeConfiguration : EnemyConfiguration
+{
+    [Header("Weapons")]
+    [EnumFlag]
+    public HoverBikeWeapons weapons;
+}
