@@ -104,7 +104,7 @@ public class BikePartManager : EnemyPartManager
     {
         // Armour is sorted by substrings in its name. An armour piece whose name matches neither
         // group is left untouched.
-        foreach (var armor in armors)
+        foreach (Transform armor in armors)
         {
             if (armor.name.Contains(FRONT_ARMOR_ID)
                 || armor.name.Contains(CENTER_ARMOR_ID)

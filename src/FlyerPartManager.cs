@@ -1,4 +1,3 @@
-using Studio.Pool;
 using UnityEngine;
 
 /// <summary>

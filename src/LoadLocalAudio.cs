@@ -13,11 +13,11 @@ public class LoadLocalAudio : MonoBehaviour
 
         // Only English and Japanese are handled. Any other language leaves the source's existing
         // clip in place.
-        if (DataManager.saveData.language == Language.English)
+        if (DataManager.saveData.language == (int)LanguageId.English)
         {
             source.clip = englishAudioClip;
         }
-        else if(DataManager.saveData.language == Language.Japanese)
+        else if(DataManager.saveData.language == (int)LanguageId.Japanese)
         {
             source.clip = japaneseAudioClip;
         }

@@ -70,7 +70,7 @@ public class RoadsideRepeatedPlacement : MonoBehaviour
     private List<GameObject> objectPool = new List<GameObject>();
     private float nextPlaceDistance;
     private float currentPlacementDistance;
-    private bool delaying;
+    protected bool delaying;
     private float aheadDistAfterDelay;
 
     private void Awake()

@@ -453,7 +453,7 @@ public class Sidearm : MonoBehaviour
 					// Tell it we aimed at it so it can update its animations and such
 					if (newAimedAt.aimedAt != null)
 					{
-						newAimedAt.aimedAt(true);
+						newAimedAt.aimedAt.Invoke(true);
 					}
 				}
 			}
@@ -461,7 +461,7 @@ public class Sidearm : MonoBehaviour
 			// Tell old one we stopped aiming at it
 			if (AimingAt != null && AimingAt != newAimedAt && AimingAt.aimedAt != null)
 			{
-				AimingAt.aimedAt(false);
+				AimingAt.aimedAt.Invoke(false);
 			}
 			AimingAt = newAimedAt;
 
@@ -482,7 +482,7 @@ public class Sidearm : MonoBehaviour
 			// Tell old one we stopped aiming at it
 			if (AimingAt.aimedAt != null)
 			{
-				AimingAt.aimedAt(false);
+				AimingAt.aimedAt.Invoke(false);
 			}
 			AimingAt = null;
 			lockIndicator.EndLockOn();
@@ -619,7 +619,7 @@ public class Sidearm : MonoBehaviour
 				playeffect = true;
 				hitData = new HitData(damage * hitable.sidearmDamageMultiplier, hit.point, rayVec, gameObject, hitable.hitParticlesSidearm, hit.normal);
 				hitData.weakpointHit = hitable.isWeakpoint;
-				hitable.onHit(hitData);
+				hitable.onHit.Invoke(hitData);
             }
 
 			if (lineRenderer && debugTracers)
@@ -683,7 +683,7 @@ public class Sidearm : MonoBehaviour
 					}
 					hitData = new HitData(d, hit.point, rayVec, gameObject, hitable.hitParticlesSidearm, hit.normal);
 					hitData.weakpointHit = hitable.isWeakpoint;
-					hitable.onHit(hitData);
+					hitable.onHit.Invoke(hitData);
                 }
 
 				if (lineRenderer && debugTracers)
@@ -726,7 +726,7 @@ public class Sidearm : MonoBehaviour
                 playeffect = true;
                 hitData = new HitData(damage * hitable.sidearmDamageMultiplier, hit.point, rayVec, gameObject, hitable.hitParticlesSidearm, hit.normal);
                 hitData.weakpointHit = hitable.isWeakpoint;
-                hitable.onHit(hitData);
+                hitable.onHit.Invoke(hitData);
             }
 
             // Flak does not penetrate, and bullets can't archive themselves because the trigger collision detection happens on a seperate process
@@ -1087,6 +1087,6 @@ public class Sidearm : MonoBehaviour
         ParticleSystem.MainModule ejectorMain = ejector.main;
         // Casings live for fullSpeedDuration at full speed and for slowMotionDuration in any other
         // slow-motion state.
-        ejectorMain.startLifetime = state == SlowMotionState.Full ? fullSpeedDuration : slowMotionDuration;
+        ejectorMain.startLifetime = state == SlowMotionState.Normal ? fullSpeedDuration : slowMotionDuration;
     }
 }

@@ -55,7 +55,7 @@ public class SidearmAudio : MonoBehaviour {
 		// Unlike the other shots, pitch is not scaled by slow motion; a separate slow-motion clip
 		// set is used instead.
 		source.pitch = basicPitch;
-		if (Slomo.State == Slomo.SlomoState.Off) {
+		if (Slomo.State == SlowMotionState.Normal) {
 			source.clip = (AudioClip) basicFireSounds[Random.Range(0, basicFireSounds.Length)];
 			source.Play();
 		} else {

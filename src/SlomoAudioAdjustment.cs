@@ -56,7 +56,7 @@ public class SlomoAudioAdjustment : MonoBehaviour
         {
             if (slomoAlternateClip != null)
             {
-                if (Slomo.State != SlomoState.NORMAL && source.clip != slomoAlternateClip)
+                if (Slomo.State != SlowMotionState.Normal && source.clip != slomoAlternateClip)
                 {
                     bool isplaying = source.isPlaying;
                     
@@ -65,7 +65,7 @@ public class SlomoAudioAdjustment : MonoBehaviour
                     if (isplaying)
                         source.Play();
                 }
-                else if (Slomo.State == SlomoState.NORMAL && source.clip != baseClip)
+                else if (Slomo.State == SlowMotionState.Normal && source.clip != baseClip)
                 {
                     bool isplaying = source.isPlaying;
                     

@@ -138,7 +138,7 @@ public class SniperFireable : Fireable
 				if (hits[i].collider.gameObject.tag == "Player")
 				{
 					// The direction points from the hit back toward the sniper.
-					Player.Collision.DamagingHit(shotDamage, firePoint.position - hits[i].point, hits[i].point, hitParticles, adjustableHitTimeScale: false, zeroY: true);
+					Player.Collision.DamagingHit(shotDamage, firePoint.position - hits[i].point, hits[i].point, hitParticles);
 					break;
 				}
 				else

@@ -197,7 +197,7 @@ public class TutorialManager : MonoBehaviour
             }
         }
 
-        if(currentStep == 21 && Slomo.State == SlowMotionState.Watching)
+        if(currentStep == 21 && Slomo.State == SlowMotionState.Returning)
         {
             AdvanceFurthestStep(22);
             return;

@@ -176,7 +176,7 @@ public class WaveHandler : MonoBehaviour {
         else {
             FlyerChainSpawner chainSpawner = enemyTransform.GetComponent<FlyerChainSpawner>();
             if (chainSpawner != null) {
-                List<GameObject> spawnedFlyers = chainSpawner.ConfigureChain(enemy.variant, enemy.pattern, startDistance, spawnOffset, true);
+                GameObject[] spawnedFlyers = chainSpawner.ConfigureChain(enemy.variant, enemy.pattern, startDistance, spawnOffset, true);
                 foreach (GameObject flyer in spawnedFlyers) {
                     enemySpawned(flyer);
                 }

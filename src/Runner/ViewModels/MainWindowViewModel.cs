@@ -79,8 +79,8 @@ namespace Runner.ViewModels
                         logger.Debug("Script == null, then return");
                         return;
                     }
-                    // Passes this view model as the callback; its Progress, Finished and Aborted
-                    // handlers only log.
+                    // Passes this view model as the callback; Progress appends each output line
+                    // to StandardOutput.
                     processRunnerService.Run(Script, this);
                 });
             }
@@ -203,6 +203,7 @@ namespace Runner.ViewModels
         public void Progress(ProcessRunnerProgress progress)
         {
             logger.Debug(progress.StandardOutput);
+            StandardOutput += progress.StandardOutput + Environment.NewLine;
         }
 
         public void Finished(ProcessRunnerResult result)

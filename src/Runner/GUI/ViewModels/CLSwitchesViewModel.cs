@@ -180,7 +180,7 @@ namespace Runner.GUI.ViewModels {
         public void ShowExceptionMessage(Exception ex) {
             // These exception types carry messages meant for the user, so only the message is
             // shown. Any other exception also gets its stack trace, under a "Fatal Error" title.
-            if (ex is RunnerCoreException || ex is NotImplementedException || ex is HalwayiCore.InvalidHalwayiException) {
+            if (ex is RunnerCoreException || ex is NotImplementedException || ex is DalrotroCore.InvalidDalrotroException) {
                 ShowException(ex.Message, "Error");
             } else { //The rest are fatal, e.g. unanticipated exceptions with stack traces etc
                 string msg = "Message: " + ex.Message + Environment.NewLine + "At: " + ex.StackTrace + Environment.NewLine;

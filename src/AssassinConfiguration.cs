@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class AssassinConfiguration : EnemyConfiguration
+{
+	[Header("Weapons")]
+	[EnumFlag]
+	public AssassinWeapons weapons;
+}

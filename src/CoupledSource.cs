@@ -1,0 +1,7 @@
+/// <summary>
+/// What an enemy was coupled to.
+/// </summary>
+public enum CoupledSource
+{
+    Train
+}

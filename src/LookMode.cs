@@ -1,0 +1,9 @@
+/// <summary>
+/// Where a drone looks.
+/// </summary>
+public enum LookMode
+{
+    Player,
+    Down,
+    Forward
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// How decor and signs are mounted.
+/// </summary>
+public enum MountType
+{
+    bottom,
+    side,
+    center
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Movement patterns of flyers and drones.
+/// </summary>
+public enum MovePattern
+{
+    Primary,
+    Secondary,
+    BetweenSpawn
+}

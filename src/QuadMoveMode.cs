@@ -1,0 +1,11 @@
+/// <summary>
+/// Quad walker movement modes.
+/// </summary>
+public enum QuadMoveMode
+{
+    Running,
+    Sniper,
+    Leaping,
+    StaggerLeft,
+    StaggerRight
+}

@@ -1,0 +1,4 @@
+namespace Runner
+{
+    public record ProcessRunnerParameter(string? Directory, string Command, string[] Arguments);
+}

@@ -1,0 +1,4 @@
+namespace Runner
+{
+    public record ProcessRunnerResult(int ExitCode);
+}

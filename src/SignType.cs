@@ -1,0 +1,9 @@
+/// <summary>
+/// Sign kinds on buildings.
+/// </summary>
+public enum SignType
+{
+    any,
+    small,
+    standard
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Spider tank movement states.
+/// </summary>
+public enum SpiderTankMovementState
+{
+    Stopped,
+    Cruising,
+    Jumping,
+    Dying,
+    Exploded
+}

@@ -1,0 +1,5 @@
+// Stand-in for the Oculus Integration's OVR namespace, which game files import and use nothing from.
+namespace OVR
+{
+    class NamespaceMarker { }
+}

@@ -1,0 +1,13 @@
+// Stand-in for Unity's Bounds (UnityEngine): axis-aligned box by center and size.
+namespace UnityEngine
+{
+    public struct Bounds
+    {
+        public Vector3 center;
+        public Vector3 size;
+
+        public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
+
+        public Vector3 extents => size * 0.5f;
+    }
+}
