@@ -56,6 +56,7 @@ namespace UnityEngine
         internal Component AddComponentUnawakened(Type type)
         {
             var component = (Component)Activator.CreateInstance(type, true);
+            Object.SetSerializedDefaults(component);
             component.gameObjectValue = this;
             components.Add(component);
             if (component is Behaviour) Engine.behaviours.Add((Behaviour)component);

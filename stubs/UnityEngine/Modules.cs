@@ -5,7 +5,9 @@ namespace UnityEngine.Video
     public class VideoPlayer : Behaviour
     {
         public delegate void EventHandler(VideoPlayer source);
+#pragma warning disable CS0067 // raised by whoever plays the video
         public event EventHandler loopPointReached;
+#pragma warning restore CS0067
     }
 }
 

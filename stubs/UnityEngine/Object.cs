@@ -112,8 +112,29 @@ namespace UnityEngine
                     if (IsSerialized(f)) f.SetValue(target, CopyValue(f.GetValue(source), f.GetValue(target), map));
         }
 
+        // As deserialisation does in Unity, serialised arrays, lists, strings, events and serialisable classes are
+        // never null: a field left null gets an empty one.
+        internal static void SetSerializedDefaults(object target, int depth = 0)
+        {
+            if (depth > 7) return;
+            for (var type = target.GetType(); type != null && type != typeof(Object) && type != typeof(object); type = type.BaseType)
+                foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!IsSerialized(f) || f.GetValue(target) != null || typeof(Object).IsAssignableFrom(f.FieldType)) continue;
+                    var t = f.FieldType;
+                    if (t == typeof(string)) f.SetValue(target, "");
+                    else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                    else if (!t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null && !t.IsValueType)
+                    {
+                        var value = Activator.CreateInstance(t);
+                        if (t.Namespace?.StartsWith("UnityEngine") != true) SetSerializedDefaults(value, depth + 1);
+                        f.SetValue(target, value);
+                    }
+                }
+        }
+
         static bool IsSerialized(FieldInfo f) =>
-            !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && IsSerializable(f.FieldType);
+            !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && IsSerializable(f.FieldType);
 
         static bool IsSerializable(Type t) =>
             t.IsPrimitive || t.IsEnum || t == typeof(string) || t.Namespace?.StartsWith("UnityEngine") == true
