@@ -161,6 +161,7 @@ public class Stage
             flash.AddComponent<Animator>();
         }
         sidearm.laserBeam = Add<Beam>(Obj("Laser", gunObject)).gameObject;
+        sidearm.laserBeam.SetActive(false);
         gun.defaultHolster = holster;
         holster.heldWeapon = gunObject;
         return gun;

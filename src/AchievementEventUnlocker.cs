@@ -7,13 +7,17 @@ public class AchievementEventUnlocker : MonoBehaviour
 {
     public void UnlockAchievement(string name)
     {
+        AchievementManager.Unlock(name);
     }
 
     public void IncrementAchievement(string name)
     {
+        AchievementManager.IncrementAchievement(name);
     }
 
     public void GameCompleteCheck()
     {
+        DataManager.saveData.wonGame = true;
+        DataManager.Save();
     }
 }

@@ -220,6 +220,7 @@ public class BossTrainCarManager : MonoBehaviour
             {
                 ranBossStartEvents = true;
                 MasterAudioController.FMODManager.SetParameter(FMODMarker.WaveA);
+                onBossStart?.Invoke();
             }
         }
     }

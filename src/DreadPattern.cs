@@ -1,8 +1,10 @@
 /// <summary>
-/// Dreadnaught attack and animation states.
+/// Dreadnaught attack and animation states. Evade comes first: the boss starts evading, so its first attack set
+/// opens with a Slash after timeTilFirstAttack.
 /// </summary>
 public enum DreadPattern
 {
+    Evade,
     Slash,
     Barrage,
     Carve,
@@ -12,7 +14,6 @@ public enum DreadPattern
     RushStab,
     Brake,
     Finisher,
-    Evade,
     BrokeShield,
     Dead,
     Finale

@@ -141,8 +141,8 @@ public class DreadnaughtBehavior : MonoBehaviour {
     }
 
     /// <summary>
-    /// Sets the first attack time, but Update only uses it after leaving Evade and coming back,
-    /// which overwrites it.
+    /// Sets the first attack time; Update waits for it while the boss is still evading from before
+    /// the set.
     /// </summary>
     public void NewAttackSet() {
         remainingAttacks.Clear();

@@ -285,9 +285,8 @@ public class DreadnaughtMovement : EnemyMovement {
 
         if(animController.CurrentPattern == DreadPattern.Slash || animController.CurrentPattern == DreadPattern.Finale) { //rotate pivot to face player on slash
             if(!facingPlayer) {
-                // The step is negative, so RotateTowards turns the pivot away from the player.
                 // facingPlayer is set only if the angle falls within the threshold.
-                pivotPoint.forward = Vector3.RotateTowards(pivotPoint.forward, Player.Bike.transform.position - pivotPoint.position, Time.deltaTime * -lookAtSpeed, 0);
+                pivotPoint.forward = Vector3.RotateTowards(pivotPoint.forward, Player.Bike.transform.position - pivotPoint.position, Time.deltaTime * lookAtSpeed, 0);
                 if(Vector3.Angle(pivotPoint.forward, Player.Bike.transform.position - pivotPoint.position) <= FACING_THRESHOLD) {
                     facingPlayer = true;
                 }

@@ -82,6 +82,48 @@ public class EndlessWaveHandler : MonoBehaviour
         // Static, so it is reset here; weight lookups use it directly as an index into
         // waveWeights.
         currentWaveNumber = 1;
+
+        currentGroupsPerWave = startingGroupsPerWave;
+        nextGroupSizeIncreaseWave = 2;
+        currentGroupStrength = startingGroupStrength;
+        currentWaveStrengthRange = startingStrengthRange;
+        currentWaveSpawnExponent = startingSpawnTimeExponent;
+        BuildWave();
+        CurrentWave.groups[0].initialDelay = firstEnemySpawnDelay;
+    }
+
+    /// <summary>
+    /// Builds the wave numbered currentWaveNumber from the current settings, then grows them for the
+    /// next wave. Within the wave each group's strength range grows and its spawn exponent drops.
+    /// </summary>
+    private void BuildWave()
+    {
+        CurrentWave = new EnemyWaveEndless { WaveGroupCount = currentGroupsPerWave, groups = new EnemyGroupEndless[currentGroupsPerWave] };
+        currentStrengthRange = currentWaveStrengthRange;
+        currentSpawnExponent = currentWaveSpawnExponent;
+        for (int g = 0; g < currentGroupsPerWave; g++)
+        {
+            CurrentWave.groups[g] = new EnemyGroupEndless
+            {
+                totalStrength = Random.Range(currentGroupStrength.x, currentGroupStrength.y),
+                minUnitStrength = currentStrengthRange.x,
+                maxUnitStrength = currentStrengthRange.y,
+                spawnTimeExponent = currentSpawnExponent
+            };
+            currentStrengthRange = Vector2.Min(currentStrengthRange + strengthRangeGrowth, strengthRangeCap);
+            currentSpawnExponent *= spawnTimeExponentDropInWave;
+        }
+
+        currentGroupStrength += groupStrengthGrowth;
+        currentWaveStrengthRange = Vector2.Min(currentWaveStrengthRange + strengthRangeWaveGrowth, strengthRangeCap);
+        currentWaveSpawnExponent *= spawnTimeExponentDropBetweenWave;
+        // One more group each wave up to groupSizeIncreaseDropAfter, then one wave longer between
+        // each further increase.
+        if (currentWaveNumber + 1 == nextGroupSizeIncreaseWave)
+        {
+            currentGroupsPerWave++;
+            nextGroupSizeIncreaseWave += Mathf.Max(1, currentGroupsPerWave - groupSizeIncreaseDropAfter + 2);
+        }
     }
 
     private void Update()
@@ -92,7 +134,7 @@ public class EndlessWaveHandler : MonoBehaviour
         {
             case WaveState.NotStarted:
                 CurrentWave.StartWave();
-                waveStarted.Invoke(currentWaveNumber);
+                waveStarted?.Invoke(currentWaveNumber);
                 break;
             case WaveState.Started:
                 CurrentWave.ContinueWave();
@@ -121,17 +163,19 @@ public class EndlessWaveHandler : MonoBehaviour
                 {
                     // With no wave marker playing there is no lull music to wait for, so the wave
                     // ends at once.
-                    waveEnded.Invoke(currentWaveNumber);
+                    waveEnded?.Invoke(currentWaveNumber);
 
                     currentWaveNumber += 1;
+                    BuildWave();
                 }
                 break;
             case WaveState.Finished:
                 // Finished is only set by a lull-end marker, so a wave ends when its lull music
                 // ends, not when its groups do.
-                waveEnded.Invoke(currentWaveNumber);
+                waveEnded?.Invoke(currentWaveNumber);
 
                 currentWaveNumber += 1;
+                BuildWave();
                 break;
             default:
                 break;

@@ -26,6 +26,10 @@ public class EnemyGroupEndless {
     [Tooltip("How long to wait before spawning the first unit in the group.")]
     public float initialDelay = 2.5f;
 
+    // the time between spawns grows as the last spawn's strength to this power
+    [HideInInspector]
+    public float spawnTimeExponent;
+
     // the state of the group: whether it has started, finished or done nothing
     [HideInInspector] 
     public WaveState groupState;
@@ -93,7 +97,7 @@ public class EnemyGroupEndless {
         // than is left; for example, with 1.5 left a range of 1 to 2 becomes 1 to 1.5.
         float minPickStrength = (minUnitStrength > remainingStrength) ? remainingStrength : minUnitStrength;
         float maxPickStrength = (maxUnitStrength > remainingStrength) ? remainingStrength : maxUnitStrength;
-        WaveEnemy pick = WaveHandler.GetRandomPick(minPickStrength, maxPickStrength);
+        WaveEnemy pick = EndlessWaveHandler.GetRandomPick(minPickStrength, maxPickStrength);
 
         // if no pick was found, make the strength 0
         if (pick != null) {
@@ -119,7 +123,7 @@ public class EnemyGroupEndless {
                                       pathDirection * pick.spawnOffset.z;
             // The gap to the next spawn is set before the clearance check, and a failed check then
             // replaces it with a shorter retry.
-            nextSpawn = Time.time + betweenSpawns;
+            nextSpawn = Time.time + betweenSpawns * Mathf.Pow(pick.strength, spawnTimeExponent);
 
             if (Physics.SphereCastNonAlloc(pathPos + placementOffset, 3f, pathDirection,
                 WaveHandler.spawnOverlaps, 15f, WaveHandler.noSpawnMask, QueryTriggerInteraction.Collide) > 0) {

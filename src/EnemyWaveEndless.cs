@@ -9,6 +9,8 @@ public class EnemyWaveEndless {
     // the number of groupings of endless enemies this wave will have
     public int WaveGroupCount { get; set; }
 
+    public EnemyGroupEndless[] groups;
+
     // the state of this wave
     public WaveState CurrentWaveState { get; set; }
 
@@ -30,11 +32,10 @@ public class EnemyWaveEndless {
         // Each call moves the group on by at most one step, so starting, spawning and counting a
         // finished group each take their own call.
         if (groupsCompleted < WaveGroupCount) {
+            CurrentGroup = groups[groupsCompleted];
             switch (CurrentGroup.groupState) {
                 case WaveState.NotStarted: CurrentGroup.StartGroupSpawn(); break;
                 case WaveState.Started:    CurrentGroup.ContinueSpawn();   break;
-                // The group count goes up on every call while the group is Finished, so several
-                // completions can be counted from one group unless CurrentGroup changes elsewhere.
                 case WaveState.Finished:   groupsCompleted++;              break;
                 default:
                     break;

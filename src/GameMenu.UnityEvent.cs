@@ -637,6 +637,8 @@ public class GameMenu: MonoBehaviour
 		{
 			// A checkpoint restart keeps the checkpoint wave; a full restart clears it before the
 			// scene reloads.
+			ScoreEvaluator.CheckpointDeath();
+			Player.AssignCheckpointPowerups();
 			restartCheckpointEvents?.Invoke();
 		}
 		else

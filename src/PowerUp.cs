@@ -212,7 +212,7 @@ public class PowerUp : MonoBehaviour
 			pickedUp = true;
 			anim.SetTrigger( "IsPickedUp" );
 
-			if( (type == PowerUpType.Health) || (type == PowerUpType.BigHealth) || (type == PowerUpType.MiniHealth) )
+			if( (type == PowerUpType.SmallHealth) || (type == PowerUpType.BigHealth) || (type == PowerUpType.MiniHealth) )
 			{
 				// Invoke throws if no listener is subscribed, so each event needs at least one
 				// subscriber while pickups of that kind exist.

@@ -37,7 +37,7 @@ public class PowerUpOverlayEffects : MonoBehaviour
 
 	void GotPowerUp( PowerUpType type )
 	{
-		if( (type == PowerUpType.Health) || (type == PowerUpType.BigHealth) || (type == PowerUpType.MiniHealth) )
+		if( (type == PowerUpType.SmallHealth) || (type == PowerUpType.BigHealth) || (type == PowerUpType.MiniHealth) )
 		{
 			overlayAnim.SetTrigger( "GotHealth" );
 		}

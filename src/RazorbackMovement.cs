@@ -376,7 +376,7 @@ public class RazorbackMovement : EnemyMovement
                 this.lateralMoveDirection = 1.0f;
             }
             // Avoid the player
-            else if (Mathf.Abs(this.rightDistance) < -this.phase2SideAvoidDist)
+            else if (Mathf.Abs(this.rightDistance) < this.phase2SideAvoidDist)
             {
                 this.lateralMoveDirection = this.rightDistance > 0f ? 1.0f : -1.0f;
             }

@@ -487,10 +487,17 @@ public class ScoreEvaluator : MonoBehaviour
 		// from DamageScore and TimeScore.
 		currentScore += noDamageScore - (damageTaken * pointsPerHPLost);
 		currentScore += fastestTimeScore - ((stageTime - fastestTime) * pointsPerSecond);
+		DataManager.CompletedStage( stageNumber, OverallRank == "S" );
 		CheckHighScore();
 	}
 
 	public void CheckHighScore()
 	{
+		if( CurrentScore > DataManager.saveData.arcadeHighScore )
+		{
+			DataManager.saveData.arcadeHighScore = CurrentScore;
+			DataManager.Save();
+		}
+		Leaderboard.UpdateScore( CurrentScore );
 	}
 }

@@ -382,7 +382,7 @@ public class Slomo : MonoBehaviour
         }
 
         // Use no throttle recharge speed when using negative throttle.
-        return Mathf.Lerp(noThrottleRechargeSpeed, baseRechargeSpeed, -Handlegun.Throttle);
+        return Mathf.Lerp(baseRechargeSpeed, noThrottleRechargeSpeed, -Handlegun.Throttle);
     }
 
     // Checks if both guns are being held.

@@ -20,6 +20,7 @@ namespace UnityEngine
         public static int RoundToInt(float f) => (int)MathF.Round(f);
         public static float Min(float a, float b) => a < b ? a : b;
         public static float Max(float a, float b) => a > b ? a : b;
+        public static int Max(int a, int b) => a > b ? a : b;
 
         public static float Max(params float[] values)
         {

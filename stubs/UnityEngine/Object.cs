@@ -137,7 +137,7 @@ namespace UnityEngine
             !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && IsSerializable(f.FieldType);
 
         static bool IsSerializable(Type t) =>
-            t.IsPrimitive || t.IsEnum || t == typeof(string) || t.Namespace?.StartsWith("UnityEngine") == true
+            t.IsPrimitive || t.IsEnum || t == typeof(string) || t.Namespace?.StartsWith("UnityEngine") == true || typeof(Object).IsAssignableFrom(t)
             || (t.IsArray && IsSerializable(t.GetElementType()))
             || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) && IsSerializable(t.GetGenericArguments()[0]))
             || (t.IsDefined(typeof(SerializableAttribute), false) && t.Namespace?.StartsWith("System") != true && !typeof(Delegate).IsAssignableFrom(t));
