@@ -98,6 +98,8 @@ public class Stage
         var bike = Obj("Bike", moverObject);
         var cameraRig = Obj("CameraRig", moverObject);
         var head = Obj("Head", Obj("HeadParent", cameraRig), "MainCamera");
+        head.AddComponent<Camera>();
+        moverObject.AddComponent<CapsuleCollider>();
         var trackingSpace = Obj("TrackingSpace", cameraRig);
 
         // The display wakes before the gun, which shows its first mode on it in Awake.
@@ -160,10 +162,18 @@ public class Stage
         {
             flash.AddComponent<Animator>();
         }
+        // The laser is off until fired; its splash carries a collider.
         sidearm.laserBeam = Add<Beam>(Obj("Laser", gunObject)).gameObject;
+        sidearm.laserBeam.GetComponent<Beam>().splash.gameObject.AddComponent<SphereCollider>();
         sidearm.laserBeam.SetActive(false);
         gun.defaultHolster = holster;
+        gun.proximityInteract = false;
         holster.heldWeapon = gunObject;
+        // As the scene binds them: the trigger held on a drawn gun fires it, released ends the shot, and
+        // holstering reloads.
+        gun.onTriggerDownHeld.AddListener(sidearm.Fire);
+        gun.onTriggerReleased.AddListener(sidearm.ReleaseTrigger);
+        holster.onHolstered.AddListener(sidearm.Reload);
         return gun;
     }
 
@@ -210,6 +220,9 @@ public class Stage
         var icon = new GameObject("DroneIcon", typeof(RectTransform), typeof(Image), typeof(TrackedVehicle));
         icon.transform.SetParent(Prefab("Icons").transform, false);
         radar.aerialDroneIcon = icon.transform;
+        var trafficIcon = new GameObject("TrafficIcon", typeof(RectTransform), typeof(Image), typeof(TrackedVehicle));
+        trafficIcon.transform.SetParent(icon.transform.parent, false);
+        radar.trafficIcon = trafficIcon.transform;
     }
 
     /// <summary>

@@ -7,7 +7,6 @@ public class AchievementTests : GameTest
 {
     public AchievementTests()
     {
-        DataManager.saveData = new SaveData();
         AchievementManager.unlockedAchievements.Clear();
         typeof(AchievementManager).GetField("_lastStore", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, System.DateTime.MinValue);
     }

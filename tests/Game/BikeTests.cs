@@ -7,7 +7,7 @@ public class BikeTests : MenuScene
     public void ChosenBikeSetsTheRidersStats()
     {
         DataManager.saveData = new SaveData { unlockedCyborg = true };
-        var stage = BuildStage();
+        var stage = Stage.Build();
         var cyborg = Stage.Add<BikeTypeButtonUnlock>(stage.Obj("CyborgButton"));
         cyborg.type = BikeType.Cyborg;
         var scarab = Stage.Add<BikeTypeButtonUnlock>(stage.Obj("ScarabButton"));
@@ -27,7 +27,6 @@ public class BikeTests : MenuScene
     [Fact]
     public void PickedUpKeyUnlocksTheBonusBikeOnceConfirmed()
     {
-        DataManager.saveData = new SaveData();
         StageAdvancer.GotBikeUnlock = false;
         var stage = new Stage();
         var handler = Stage.Add<BikeUnlockHandler>(stage.Obj("BikeUnlock"));
@@ -59,7 +58,6 @@ public class BikeTests : MenuScene
     [Fact]
     public void SprayedPaintColoursTheBikeAndIsSaved()
     {
-        DataManager.saveData = new SaveData();
         var stage = new Stage();
         var paint = Stage.Add<BikePropertySelector>(stage.Obj("PaintCrate"));
         paint.primaryPaintFolder = "Paint/Primary";

@@ -10,12 +10,9 @@ public static class BossScene
 {
     public static Stage Build()
     {
-        DataManager.saveData = new SaveData();
         var stage = new Stage();
         stage.AddRoad(6000f);
         stage.AddPlayer();
-        // The sidearms' lasers are off until fired, as in the scene.
-        foreach (var gun in new[] { stage.RightGun, stage.LeftGun }) gun.GetComponent<Sidearm>().laserBeam.SetActive(false);
         stage.Music = Stage.Add<FMODMusicManager>(stage.Obj("Music"));
         stage.Score = Stage.Add<ScoreEvaluator>(stage.Obj("Score"));
         stage.Score.comboMeter = stage.Meter("ComboMeter", stage.Score.gameObject);

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class CityTests : RideTest
+public class CityTests : GameTest
 {
     BuildingPool pool;
 

@@ -8,7 +8,6 @@ public class ContinueTests : MenuScene
     [Fact]
     public void ContinueRestoresTheSavedCheckpoint()
     {
-        DataManager.saveData = new SaveData();
         ScoreEvaluator.ClearCurrentScore();
         ScoreEvaluator.SetContinueScore(4200);
         Player.SidearmPowerUp = PowerUpType.Flak;
@@ -48,7 +47,7 @@ public class ContinueTests : MenuScene
     public void RestartAtCheckpointTakesBackTheLoadoutWithADeathsDamage()
     {
         WaveHandler.ResetCheckpointWave();
-        var stage = BuildStage();
+        var stage = Stage.Build();
         var menu = AddMenu(stage, title: false);
         menu.waitToDisplayRestart = 0.5f;
         stage.Activate();

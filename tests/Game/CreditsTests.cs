@@ -10,7 +10,6 @@ public class CreditsTests : GameTest
     public override void Dispose()
     {
         SteamManager.StopSteam();
-        SceneManager.LoadScene("");
         base.Dispose();
     }
 

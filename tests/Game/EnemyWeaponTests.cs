@@ -6,7 +6,6 @@ public class EnemyWeaponTests : GameTest
     [Fact]
     public void TurretAimsFiresWhenReadyAndItsShellDamagesThePlayer()
     {
-        DataManager.saveData = new SaveData();
         var stage = Stage.Build();
         var shell = stage.Prefab("Shell", typeof(Rigidbody), typeof(SphereCollider), typeof(Projectile));
         shell.GetComponent<Projectile>().damage = 10f;
@@ -49,7 +48,6 @@ public class EnemyWeaponTests : GameTest
     [Fact]
     public void MissilesHomeOnTheRiderAndOneShotDownCloseGivesRush()
     {
-        DataManager.saveData = new SaveData();
         var stage = Stage.Build();
         var launcher = stage.Obj("Launcher");
         var pod = Stage.Add<MissileFireable>(launcher);

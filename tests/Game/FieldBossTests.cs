@@ -35,12 +35,6 @@ public class FieldBossTests : GameTest
         return boss.GetComponentInChildren<T>();
     }
 
-    public override void Dispose()
-    {
-        Slomo.State = SlowMotionState.Normal;
-        base.Dispose();
-    }
-
     [Fact]
     public void HammerheadEntersPhaseTwoAfterThreeTurretsAndPhaseThreeAfterEight()
     {

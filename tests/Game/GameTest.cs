@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -22,6 +23,15 @@ public abstract class GameTest : IDisposable
             if (go.transform.parent == null) UnityEngine.Object.DestroyImmediate(go);
         }
         Time.timeScale = 1f;
+        // The engine's leftover fixed-step time and the game's statics an earlier test may have left behind.
+        typeof(Engine).GetField("fixedAccumulator", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0f);
+        UnityEngine.SceneManagement.SceneManager.LoadScene("");
+        DataManager.saveData = new SaveData();
+        Slomo.State = SlowMotionState.Normal;
+        WaveHandler.ResetCheckpointWave();
+        GameMenu.closeTriggered = Hand.menuOpen = Hand.HoldLock = false;
+        MainGun.firingSlowdownUntil = 0f;
+        ScoreEvaluator.ClearCheckpointStats();
         Application.logMessageReceived += Log;
     }
 

@@ -9,7 +9,6 @@ public class HudTests : GameTest
     [Fact]
     public void DashboardWarnsOnLowHealthAndShowsSpeedAndRadar()
     {
-        DataManager.saveData = new SaveData();
         var stage = Stage.Build();
         var health = stage.Player.healthMeter;
         stage.Player.playerCollision.tookDamageEvents.AddListener(health.AdjustMeter);

@@ -7,7 +7,6 @@ public class LeaderboardTests : GameTest
 {
     public LeaderboardTests()
     {
-        DataManager.saveData = new SaveData();
         Leaderboard.currentUserHighScore = 0;
         ScoreEvaluator.ClearCurrentScore();
         ScoreEvaluator.ClearCheckpointStats();

@@ -40,7 +40,7 @@ public class MenuTests : MenuScene
     [Fact]
     public void PauseStopsTimeUntilTheMenuIsClosed()
     {
-        var stage = BuildStage();
+        var stage = Stage.Build();
         var menu = AddMenu(stage, title: false);
         // B in play offers the hand a grenade, from the dispenser the scene holds.
         Player.GrenadeCount = 0;
@@ -120,7 +120,6 @@ public class MenuTests : MenuScene
     [InlineData(0, false)]
     public void ClearedStageOpensInLevelSelect(int enemyScore, bool sRank)
     {
-        DataManager.saveData = new SaveData();
         WaveHandler.ResetCheckpointWave();
         var stage = new Stage();
         var score = Stage.Add<ScoreEvaluator>(stage.Obj("Score"));
@@ -156,7 +155,6 @@ public class MenuTests : MenuScene
     [Fact]
     public void WinningTheGameUnlocksItsAchievementAndTheEpilogue()
     {
-        DataManager.saveData = new SaveData();
         SteamManager.StartSteam(5005, "Rider");
         try
         {

@@ -7,8 +7,7 @@ public class OptionsTests : MenuScene
 {
     static MenuOptions Options(out Stage stage)
     {
-        DataManager.saveData = new SaveData();
-        stage = BuildStage();
+        stage = Stage.Build();
         var options = Stage.Add<MenuOptions>(stage.Obj("Options"));
         options.heightRange = options.musicVolumeRange = options.vignetteOpacityRange = new Vector2(0f, 1f);
         options.leanRange = new Vector2(0f, 2f);

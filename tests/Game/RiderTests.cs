@@ -12,7 +12,6 @@ public class RiderTests : GameTest
     [Fact]
     public void BikeHoldsItsSlotSwervesWhenAimedAtAndRamsTheRider()
     {
-        DataManager.saveData = new SaveData();
         var prefab = EnemyScene.Bike(stage);
         prefab.GetComponentInChildren<BasicBikeMovement>(true).minSpeed = 0f;
         EnemyScene.Config<BikeConfiguration>(prefab, "plain", 100).skipSpawnAnimation = true;

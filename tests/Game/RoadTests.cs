@@ -3,7 +3,7 @@ using PathCreation;
 using UnityEngine;
 using Xunit;
 
-public class RoadTests : RideTest
+public class RoadTests : GameTest
 {
     [Fact]
     public void RoadAndItsChunksGrowAheadOfThePlayer()

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class RoadsidePlacementTests : RideTest
+public class RoadsidePlacementTests : GameTest
 {
     static RoadsideRepeatedPlacement Placer(Stage stage)
     {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class RushTests : RideTest
+public class RushTests : GameTest
 {
     static Stage Ride()
     {

@@ -22,7 +22,6 @@ public class SaveDataTests : GameTest
     [Fact]
     public void HighestClearedStageOnlyRises()
     {
-        DataManager.saveData = new SaveData();
         DataManager.CompletedStage(3, true);
         DataManager.CompletedStage(2, false);
         Assert.Equal(3, DataManager.saveData.highestClearedStage);

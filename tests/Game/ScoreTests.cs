@@ -7,7 +7,6 @@ public class ScoreTests : GameTest
 
     public ScoreTests()
     {
-        DataManager.saveData = new SaveData();
         ScoreEvaluator.ClearCurrentScore();
         ScoreEvaluator.ClearCheckpointStats();
         stage = Stage.Build();

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class SteeringTests : RideTest
+public class SteeringTests : GameTest
 {
     static void Stick(float x, float y = 0f) => OVRInput.Set(OVRInput.Axis2D.PrimaryThumbstick, OVRInput.Controller.RTouch, new Vector2(x, y));
 

@@ -3,15 +3,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class TrafficTests : RideTest
+public class TrafficTests : GameTest
 {
     /// <summary>A running stage with a traffic handler whose vehicles are parked (cruise speed 0), so the player passes them.</summary>
     static (Stage, TrafficHandler) Traffic(float spacing, int cap, int lullCap = 20)
     {
         var stage = Stage.Build();
-        var icon = new GameObject("TrafficIcon", typeof(RectTransform), typeof(Image), typeof(TrackedVehicle));
-        icon.transform.SetParent(stage.Prefab("TrafficIcons").transform, false);
-        stage.Player.bike.GetComponentInChildren<ProximityUI>(true).trafficIcon = icon.transform;
 
         var car = stage.Prefab("Car", typeof(Follower));
         car.GetComponent<Follower>().speed = 0f;

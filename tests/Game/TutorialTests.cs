@@ -8,7 +8,6 @@ public class TutorialTests : GameTest
     public override void Dispose()
     {
         SteamManager.StopSteam();
-        SceneManager.LoadScene("");
         base.Dispose();
     }
 

@@ -1,39 +1,19 @@
 using UnityEngine;
 
 /// <summary>
-/// What the scene adds to the stage's rig for the weapon jobs (the bike's collider, the camera on the head, the
-/// handlebar guns not highlighted by proximity, their trigger and holster bindings, the laser beam switched off) and
-/// the controls a test uses. The game's statics the tests rely on start afresh.
+/// The stage for the weapon jobs, with the power-ups and controller input cleared, and the controls a test uses.
 /// </summary>
 public abstract class WeaponsScene : GameTest
 {
     /// <summary>Builds the stage, lets the test add to the scene, then wakes it and runs its first frames.</summary>
     protected static Stage Build(System.Action<Stage> scene = null)
     {
-        DataManager.saveData = new SaveData();
-        UnityEngine.SceneManagement.SceneManager.LoadScene("Industrial");
-        Slomo.State = SlowMotionState.Normal;
-        MainGun.firingSlowdownUntil = 0f;
-        Hand.menuOpen = Hand.HoldLock = false;
-        ScoreEvaluator.ClearCheckpointStats();
         var stage = Stage.Build();
         stage.Player.ClearAllPowerUps();
         foreach (var hand in new[] { OVRInput.Controller.RTouch, OVRInput.Controller.LTouch })
         {
             Press(hand, 0f, 0f);
             foreach (var button in new[] { OVRInput.Button.One, OVRInput.Button.Two, OVRInput.Button.PrimaryThumbstick }) OVRInput.Set(button, hand, false);
-        }
-        stage.Player.mover.gameObject.AddComponent<CapsuleCollider>();
-        stage.Player.head.AddComponent<Camera>();
-        foreach (var gun in new[] { stage.RightGun, stage.LeftGun })
-        {
-            var sidearm = gun.GetComponent<Sidearm>();
-            sidearm.laserBeam.GetComponent<Beam>().splash.gameObject.AddComponent<SphereCollider>();
-            sidearm.laserBeam.SetActive(false);
-            gun.onTriggerDownHeld.AddListener(sidearm.Fire);
-            gun.onTriggerReleased.AddListener(sidearm.ReleaseTrigger);
-            gun.defaultHolster.onHolstered.AddListener(sidearm.Reload);
-            gun.proximityInteract = false;
         }
         scene?.Invoke(stage);
         stage.Activate();
