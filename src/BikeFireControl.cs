@@ -39,6 +39,11 @@ public class BikeFireControl : MonoBehaviour
             {
                 if (fireable.gameObject.activeInHierarchy)
                 {
+                    if (!fireable.IsEmpty)
+                    {
+                        allFireablesAreEmpty = false;
+                    }
+
                     if (fireable.ReadyToFire()
                         && !string.IsNullOrEmpty(fireable.animationTrigger))
                     {
@@ -55,11 +60,6 @@ public class BikeFireControl : MonoBehaviour
                         }
                         
                         fireAnim.SetTrigger(fireable.animationTrigger);
-                    }
-
-                    if (!fireable.IsEmpty)
-                    {
-                        allFireablesAreEmpty = false;
                     }
                 }
             }

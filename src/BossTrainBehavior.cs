@@ -124,12 +124,8 @@ public class BossTrainBehavior : MonoBehaviour
     IEnumerator StartAutoAdvance()
     {
         yield return new WaitForSeconds(timeTilAutoAdvance);
-        // A link broken during the wait has already advanced the index, so it is not advanced
-        // twice.
-        if (!linkBroken)
-        {
-            Debug.Log("Auto advance triggered from " + follower.gameObject.name + " index " + CarIndex);
-            carManager.AdvanceCurrentIndex(CarIndex);
-        }
+        // A link broken during the wait left the advance to this coroutine.
+        Debug.Log("Auto advance triggered from " + follower.gameObject.name + " index " + CarIndex);
+        carManager.AdvanceCurrentIndex(CarIndex);
     }
 }

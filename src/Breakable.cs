@@ -108,14 +108,14 @@ public class Breakable : MonoBehaviour {
 
     public virtual void GotHit(HitData hitData)
     {
-        if (HitPoints > 0)
+        bool wasAlive = HitPoints > 0;
+        if (wasAlive)
         {
             HitPoints -= hitData.hitDamage;
         }
 
-        // Kill credit is given on every hit while hit points are at or below zero, not only the
-        // killing one.
-        if (HitPoints <= 0 && countsAsEnemyKill)
+        // Kill credit is given only by the hit that takes the hit points to zero or below.
+        if (wasAlive && HitPoints <= 0 && countsAsEnemyKill)
         {
             if (hitData.weakpointHit)
             {

@@ -142,7 +142,6 @@ public class EndlessWaveHandler : MonoBehaviour
             case WaveState.Lull:
                 // Remembers whether the lull began from WaveA so LullAEnd can choose WaveB next;
                 // WaveC also goes to LullA but then leads to WaveC.
-                fromWaveA = false;
                 if (musicMarker == FMODMarker.WaveA)
                 {
                     FMODMarker marker = FMODMarker.LullA;
@@ -158,11 +157,12 @@ public class EndlessWaveHandler : MonoBehaviour
                 {
                     FMODMarker marker = FMODMarker.LullA;
                     MasterAudioController.FMODManager.SetParameter(marker);
+                    fromWaveA = false;
                 }
-                else
+                else if (musicMarker != FMODMarker.LullA && musicMarker != FMODMarker.LullB)
                 {
-                    // With no wave marker playing there is no lull music to wait for, so the wave
-                    // ends at once.
+                    // With neither a wave nor a lull playing there is no lull music to wait for,
+                    // so the wave ends at once.
                     waveEnded?.Invoke(currentWaveNumber);
 
                     currentWaveNumber += 1;

@@ -9,8 +9,7 @@ public class FogSettings : MonoBehaviour
     }
 
     public void FogOff() {
-        // Fog stays enabled and is only coloured black.
         RenderSettings.fogColor = Color.black;
-        RenderSettings.fog = true;
+        RenderSettings.fog = false;
     }
 }

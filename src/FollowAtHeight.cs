@@ -8,7 +8,6 @@ public class FollowAtHeight : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Only x follows the target. y stays at followHeight and z keeps its own value.
-        transform.position = new Vector3(followObject.position.x, followHeight, transform.position.z);
+        transform.position = new Vector3(followObject.position.x, followHeight, followObject.position.z);
     }
 }

@@ -464,7 +464,6 @@ public abstract class Hand : MonoBehaviour
 
     /// <summary>
     /// Only one button can be pressed at a time, and a new press waits for the repeat interval.
-    /// nextDashPress mixes Time.time, set on grab, with realtime, set after a press.
     /// </summary>
     public bool CanPressDashButton(BikeButton button)
     {
@@ -550,9 +549,8 @@ public abstract class Hand : MonoBehaviour
             TouchRumble();
             grippedObject = target;
             grippedObject.GetComponent<Interactable>().Activate(this);
-            // Blocks dash-button presses for 1 s after a grab. This uses scaled time, unlike the
-            // other dash timers.
-            nextDashPress = Time.time + AFTER_GRAB_DASH_PRESS_INTERVAL;
+            // Blocks dash-button presses for 1 s after a grab.
+            nextDashPress = Time.realtimeSinceStartup + AFTER_GRAB_DASH_PRESS_INTERVAL;
             pressedWhileHolding = false;
         }
     }
@@ -567,8 +565,7 @@ public abstract class Hand : MonoBehaviour
         }
         ResetHandModel(true);
         justReleased = true;
-        // The cooldown is set in realtime, but OnTriggerStay compares it against scaled Time.time.
-        nextInteract = Time.realtimeSinceStartup + AFTER_RELEASE_INTERACT_COOLDOWN;
+        nextInteract = Time.time + AFTER_RELEASE_INTERACT_COOLDOWN;
     }
     
     private void OnTriggerStay(Collider other)

@@ -28,10 +28,8 @@ public class MantaPartManager : EnemyPartManager
                 AssignSpawners(c.cargoSpawner, c.leftDoorSpawner, c.rightDoorSpawner);
                 underLeftTurretMount.AssignTurret(c.underLeftTurret);
                 underRightTurretMount.AssignTurret(c.underRightTurret);
-                // Side turrets are assigned crosswise: the left mount gets the right turret and
-                // the reverse.
-                sideLeftTurretMount.AssignTurret(c.sideRightTurret);
-                sideRightTurretMount.AssignTurret(c.sideLeftTurret);
+                sideLeftTurretMount.AssignTurret(c.sideLeftTurret);
+                sideRightTurretMount.AssignTurret(c.sideRightTurret);
                 pointValue = awardsPoints ? c.pointValue : 0;
                 return;
             }

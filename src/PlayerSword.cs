@@ -155,6 +155,7 @@ public class PlayerSword : MonoBehaviour
             Hitable mostDamaged = null;
             Hitable lastHit = null;
             float hitDamage = 0;
+            float mostDamage = 0;
 
             bool isWeakpointHit = false;
 
@@ -192,6 +193,7 @@ public class PlayerSword : MonoBehaviour
                     if (hitDamage > damageAlready)
                     {
                         mostDamaged = lastHit;
+                        mostDamage = hitDamage;
                         hitPoint = col.ClosestPoint(sweetSpot.position);
 
                         if (alreadyDamaged.ContainsKey(callKeyString))
@@ -215,7 +217,7 @@ public class PlayerSword : MonoBehaviour
             if (mostDamaged != null)
             {
                 Vector3 normDir = Vector3.Cross(sweetSpot.forward, swingDir.normalized);
-                HitData hitData = new HitData(hitDamage, hitPoint, sweetSpot.forward, gameObject, usedSlashPrefab, Vector3.up, normDir);
+                HitData hitData = new HitData(mostDamage, hitPoint, sweetSpot.forward, gameObject, usedSlashPrefab, Vector3.up, normDir);
                 hitData.alwaysSticky = true;
                 hitData.swordHit = true;
                 hitData.weakpointHit = isWeakpointHit;

@@ -58,14 +58,14 @@ public class QuadFireControl : MonoBehaviour
             // Determine if we can fire the cannon at all
             if (quadAnim.CurrentMoveMode != QuadMoveMode.Leaping && quadAnim.CurrentMoveMode != QuadMoveMode.Sniper && !quadAnim.Staggered)
             {
-                // Any fireable with overridesBasic set suppresses the basic cannon, whether or not
-                // it is active or ready.
+                // Any active fireable with overridesBasic set suppresses the basic cannon, whether
+                // or not it is ready.
                 bool canShootBasic = true;
 
                 // Iterate throughout controlled projectiles and see if any are enabled and ready to fire
                 foreach (Fireable p in controlledFireables)
                 {
-                    if (p.overridesBasic)
+                    if (p.overridesBasic && p.gameObject.activeInHierarchy)
                     {
                         canShootBasic = false;
                     }

@@ -38,14 +38,14 @@ public class RipperFireable : Fireable
 		Vector2 variance = Random.insideUnitCircle * (fireVariance / 45f);
 		Vector3 projectileForward = firePoint.TransformDirection(Vector3.forward + Vector3.right * variance.x + Vector3.up * variance.y) * projectileForce + movementVelocity;
 		// Random.Range with ints excludes the maximum, so lanes run from 1 to Lanes. A repeat of
-		// the last lane is bumped up by one, and a bump past the top wraps to 0.
+		// the last lane is bumped up by one, and a bump past the top wraps to 1.
 		int laneAsked = Random.Range(0, IncrementalRoadMesh.Lanes) + 1;
 		if (laneAsked == lastUsedLane)
         {
 			laneAsked += 1;
 			if (laneAsked > IncrementalRoadMesh.Lanes)
             {
-				laneAsked = 0;
+				laneAsked = 1;
             }
         }
 		if(placeInsteadOfLaunch)

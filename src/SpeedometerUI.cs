@@ -15,7 +15,7 @@ public class SpeedometerUI : MonoBehaviour
     /// <summary>
     /// Converts follower speed to KPH; the next line turns KPH into MPH.
     /// </summary>
-    const float SPEED_TO_KPH_RATIO = 3.2f;
+    const float SPEED_TO_KPH_RATIO = 3.6f;
 
     Follower playerFollower;
 

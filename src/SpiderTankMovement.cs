@@ -61,9 +61,7 @@ public class SpiderTankMovement : EnemyMovement
         // Check if we can jump 
         if (Time.time >= lastJumpAt + JUMP_COOLDOWN)
         {
-            // This test is one-sided, so a player far behind the tank also counts as underneath,
-            // unlike the absolute test in GetLateralForceDirection.
-            if (forwardDistance - aheadOffset <= maxAlongsidedness)
+            if (Mathf.Abs(forwardDistance - aheadOffset) <= maxAlongsidedness)
             {
                 timeUnderneath += Time.deltaTime;
                 timeSinceUnderneath = 0f; 

@@ -27,10 +27,7 @@ public class VoiceAudioController : MonoBehaviour
     private float nextPlayAllowed = 0;
     private bool breathingPlaying = false;
 
-    /// <summary>
-    /// Static, so the armor audio plays once for the whole run, not once per instance.
-    /// </summary>
-    private static bool playedArmorHit = false; // Only play armor target audio once per visit.
+    private bool playedArmorHit = false; // Only play armor target audio once per visit.
 
     // Start is called before the first frame update
     void Start()

@@ -83,6 +83,22 @@ public class BossTrainTests : GameTest
         }
     }
 
+    [Fact]
+    public void ACarWhoseLinkBreaksWhileItWaitsToAutoAdvanceStillAdvancesTheTrain()
+    {
+        stage.Activate();
+        Run(0.1f);
+        var car = Car(0);
+        car.timeTilAutoAdvance = 1f;
+        // The car comes alongside the player and starts its wait; the player breaks its link meanwhile.
+        car.follower.SetDistanceOnPath(Player.DistanceOnPath + BossTrainBehavior.LEAD_DISTANCE);
+        Run(0.1f);
+        car.BreakLink();
+        Assert.Equal(0, BossTrainCarManager.CurrentAdjacentIndex);
+        Run(1f);
+        Assert.Equal(1, BossTrainCarManager.CurrentAdjacentIndex);
+    }
+
     [Theory]
     [InlineData(false, 60f, true)]
     [InlineData(true, 60f, false)]

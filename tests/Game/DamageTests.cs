@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEditor.Events;
 using UnityEngine;
 using Xunit;
@@ -54,6 +55,21 @@ public class DamageTests : WeaponsScene
 
         Assert.Equal(0f, body.HitPoints);
         Assert.Equal(100, ScoreEvaluator.EnemyScore);
+    }
+
+    [Fact]
+    public void OnlyTheHitThatBreaksAnEnemyBreakableCountsAsAKill()
+    {
+        var stage = Build();
+        var target = Stage.Add<Breakable>(stage.Obj("Target"));
+        target.countsAsEnemyKill = true;
+        var gun = stage.Obj("Gun").AddComponent<KillTracker>();
+        gun.killsForAchievement = 100;
+        Run(1f / 60f);
+
+        for (int i = 0; i < 3; i++) target.GotHit(new HitData(20f, Vector3.zero, Vector3.forward, gun.gameObject, null));
+
+        Assert.Equal(1, typeof(KillTracker).GetField("killsAchieved", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gun));
     }
 
     [Theory]

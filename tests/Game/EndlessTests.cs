@@ -29,11 +29,15 @@ public class EndlessTests : GameTest
             // Wave 1: one group of strength 2, spawned 1 s apart (strength 1 to the power 1.5).
             Assert.Equal(2, spawned.Count);
             Kill(spawned);
-            // The lull lasts until the music's lull ends.
-            Run(4f);
+            // The lull lasts until the music's lull ends, through the lull's own marker, and wave A's lull
+            // leads to wave B.
+            Run(2f);
+            stage.Music.OnTimelineMarker("LullA");
+            Run(2f);
             Assert.Empty(spawned);
 
             stage.Music.OnTimelineMarker("LullAEnd");
+            Assert.Equal(FMODMarker.WaveB, BossScene.Section(stage));
             Run(5f);
             // Wave 2 has grown to two groups of strength 3.
             Assert.Equal(3, spawned.Count);

@@ -46,6 +46,25 @@ public class EnemyWeaponTests : GameTest
     }
 
     [Fact]
+    public void RipperLauncherPlacesEveryRipperInALaneOfTheRoad()
+    {
+        var stage = Stage.Build();
+        var ripper = stage.Prefab("Ripper", typeof(Follower));
+        Stage.Add<Ripper>(stage.Obj("Blade", ripper));
+        var launcher = Stage.Add<RipperFireable>(stage.Obj("Launcher"));
+        launcher.projectile = ripper.transform;
+        launcher.placeInsteadOfLaunch = true;
+        stage.Activate();
+        launcher.firingFollower = Player.Follower;
+        Random.InitState(5);
+
+        for (int i = 0; i < 30; i++) launcher.Fire(null, Vector3.zero);
+
+        Assert.All(Object.FindObjectsOfType<Ripper>(), r =>
+            Assert.InRange(r.transform.localPosition.x / IncrementalRoadMesh.LaneWidth + (IncrementalRoadMesh.Lanes + 1) / 2f, 0.99f, IncrementalRoadMesh.Lanes + 0.01f));
+    }
+
+    [Fact]
     public void MissilesHomeOnTheRiderAndOneShotDownCloseGivesRush()
     {
         var stage = Stage.Build();

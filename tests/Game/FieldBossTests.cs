@@ -179,14 +179,22 @@ public class FieldBossTests : GameTest
         Assert.Equal(new[] { 1, 1, 1, 1, 2, 2, 2, 3 }, phases);
     }
 
-    [Fact]
-    public void SpiderTankStumblesOnAShotFootAndLeavesPhaseTwoUnlessAllSixAreBroken()
+    /// <summary>The spider tank's body, its movement and animation scripts wired to each other and its phases.</summary>
+    SpiderTankAnimationController SpiderTank()
     {
         var body = BossScene.Boss(stage, typeof(BossPhaseController), typeof(SpiderTankMovement), typeof(SpiderTankAnimationController));
         var tank = body.GetComponent<SpiderTankAnimationController>();
         tank.mover = body.GetComponent<SpiderTankMovement>();
         tank.mover.tankAnimator = tank;
         tank.phaseController = body.GetComponent<BossPhaseController>();
+        return tank;
+    }
+
+    [Fact]
+    public void SpiderTankStumblesOnAShotFootAndLeavesPhaseTwoUnlessAllSixAreBroken()
+    {
+        var tank = SpiderTank();
+        var body = tank.gameObject;
         tank.phase2Duration = 2f;
         for (int i = 0; i < 6; i++) Part(body, "Foot").onDestroyed.AddListener(tank.FootDestroyed);
         tank = Spawn<SpiderTankAnimationController>(body, 30f);
@@ -212,6 +220,26 @@ public class FieldBossTests : GameTest
         foreach (var foot in feet.Skip(1)) Shoot(foot);
         Run(2.5f);
         Assert.Equal(2, controller.CurrentPhase);
+    }
+
+    [Fact]
+    public void SpiderTankJumpsWhenThePlayerLingersBesideItNotOnceThePlayerIsPast()
+    {
+        var tank = SpiderTank();
+        tank.introTriggerDistance = -1000f;
+        tank = Spawn<SpiderTankAnimationController>(tank.gameObject, 30f);
+        var animator = tank.GetComponent<Animator>();
+        // The tank stands still and the player rides on past it.
+        Run(5.5f);
+        Assert.False(animator.GetBool("Jump"));
+
+        var follower = tank.GetComponentInParent<Follower>();
+        for (int frame = 0; frame < 72; frame++)
+        {
+            follower.SetDistanceOnPath(Player.DistanceOnPath);
+            Engine.Step(1f / 60f);
+        }
+        Assert.True(animator.GetBool("Jump"));
     }
 
     [Fact]

@@ -92,6 +92,52 @@ public class HandTests : GameTest
         }
     }
 
+    [Fact]
+    public void AfterAPauseTheHandsGrabCooldownsKeepTheirLength()
+    {
+        Hand.menuOpen = true;
+        try
+        {
+            var stage = Stage.Build();
+            var hand = stage.RightHand;
+            var finger = stage.Obj("Finger", hand.gameObject, "Pointer").AddComponent<SphereCollider>();
+            var button = Stage.Add<BikeButton>(new GameObject("Button", typeof(BoxCollider), typeof(Animator)));
+            int presses = 0;
+            button.onButtonPressed.AddListener(() => presses++);
+            var can = Stage.Add<Can>(stage.Obj("Can"));
+            stage.Activate();
+            Time.timeScale = 0f;
+            Run(1f);
+            Time.timeScale = 1f;
+
+            hand.SendMessage("OnTriggerEnter", can.gameObject.AddComponent<BoxCollider>());
+            OVRInput.Set(OVRInput.Axis1D.PrimaryHandTrigger, OVRInput.Controller.RTouch, 1f);
+            Run(0.5f);
+            Assert.Equal("Can", hand.GrippedObject);
+            // A dash button touched right after the grab is not pressed.
+            button.SendMessage("OnTriggerEnter", finger);
+            for (int i = 0; i < 6; i++)
+            {
+                button.SendMessage("OnTriggerStay", finger);
+                Engine.Step(1f / 60f);
+            }
+            Assert.Equal(0, presses);
+
+            // Let go, the hand can take the can again once the release cooldown is over.
+            OVRInput.Set(OVRInput.Axis1D.PrimaryHandTrigger, OVRInput.Controller.RTouch, 0f);
+            Run(0.1f);
+            Assert.Equal("", hand.GrippedObject);
+            OVRInput.Set(OVRInput.Axis1D.PrimaryHandTrigger, OVRInput.Controller.RTouch, 1f);
+            Run(0.5f);
+            Assert.Equal("Can", hand.GrippedObject);
+        }
+        finally
+        {
+            Hand.menuOpen = false;
+            OVRInput.Set(OVRInput.Axis1D.PrimaryHandTrigger, OVRInput.Controller.RTouch, 0f);
+        }
+    }
+
     /// <summary>A right OpenXR hand in its tracking space, with a pointer finger, as the rig prefab holds it.</summary>
     static HandOpenXR HandIn(GameObject parent)
     {

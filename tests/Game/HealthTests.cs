@@ -60,4 +60,20 @@ public class HealthTests : WeaponsScene
 
         Assert.Equal(100f - taken, stage.Player.playerCollision.PlayerHP, 3);
     }
+
+    [Fact]
+    public void TheArmourHintPlaysOncePerVisit()
+    {
+        for (int visit = 0; visit < 2; visit++)
+        {
+            foreach (var go in Object.FindObjectsOfType<GameObject>(true)) if (go.transform.parent == null) Object.DestroyImmediate(go);
+            var hint = Build().Player.voiceAudioController.armorHint;
+            hint.SetActive(false);
+            Player.PlayArmorHitAudio();
+            Assert.True(hint.activeSelf);
+            hint.SetActive(false);
+            Player.PlayArmorHitAudio();
+            Assert.False(hint.activeSelf);
+        }
+    }
 }

@@ -33,7 +33,7 @@ public class HudTests : GameTest
         OVRInput.Set(OVRInput.Axis2D.PrimaryThumbstick, OVRInput.Controller.RTouch, Vector2.zero);
 
         Assert.Equal(Color.cyan, dash.GetComponent<Image>().material.color);
-        Assert.InRange(float.Parse(speedometer.largeDisplay.text), Player.Follower.speed * 3.2f - 2f, Player.Follower.speed * 3.2f + 2f);
+        Assert.InRange(float.Parse(speedometer.largeDisplay.text), Player.Follower.speed * 3.6f - 2f, Player.Follower.speed * 3.6f + 2f);
         var icon = stage.Root.GetComponentsInChildren<TrackedVehicle>().Single(t => t.transform.parent.GetComponent<ProximityUI>() != null);
         Assert.True(icon.GetComponent<Image>().enabled);
         Assert.InRange(icon.transform.localPosition.y, 5f, 20f);

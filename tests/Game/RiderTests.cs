@@ -46,6 +46,32 @@ public class RiderTests : GameTest
     }
 
     [Fact]
+    public void ArmedBikeBehindTheRiderHoldsItsGunFireAndKeepsItsArmedMovement()
+    {
+        var prefab = EnemyScene.Bike(stage);
+        var config = EnemyScene.Config<BikeConfiguration>(prefab, "gunner", 150);
+        config.skipSpawnAnimation = true;
+        config.weapons = BikeWeapons.TwinGuns;
+        var parts = prefab.GetComponent<BikePartManager>();
+        var gun = Stage.Add<Fireable>(parts.weaponContainer.Find("TwinGun").gameObject);
+        gun.animationTrigger = "GunFire";
+        gun.fireRate = 0.1f;
+        var fire = Stage.Add<BikeFireControl>(parts.animationController.gameObject);
+        fire.enemyMover = prefab.GetComponentInChildren<ArmedBikeMovement>(true);
+        fire.basicMover = prefab.GetComponentInChildren<BasicBikeMovement>(true);
+        fire.controlledFireables = new[] { gun };
+        fire.aheadnessStrafeThreshold = 0.5f;
+        stage.Activate();
+        Run(1f);
+
+        var bike = EnemyScene.Spawn(stage, prefab, "gunner", -20f, new Vector3(5f, 0f, 0f), "armed");
+        Run(0.3f);
+
+        Assert.False(bike.GetComponent<BikePartManager>().animationController.BikeAnimator.GetBool("GunFire"));
+        Assert.True(bike.GetComponentInChildren<ArmedBikeMovement>().enabled);
+    }
+
+    [Fact]
     public void AssassinRidesAsTrafficThenDeploysItsWeaponsNearTheRider()
     {
         var prefab = EnemyScene.Enemy(stage, "Rider", typeof(AssassinPartManager), typeof(AssassinBehavior),

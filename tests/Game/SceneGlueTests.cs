@@ -29,6 +29,8 @@ public class SceneGlueTests : GameTest
         player.transform.position = new Vector3(0f, 1f, 10f);
         var shadow = new GameObject("Shadow").AddComponent<FollowATransform>();
         shadow.followedObject = player.transform;
+        var marker = new GameObject("Marker").AddComponent<FollowAtHeight>();
+        (marker.followObject, marker.followHeight) = (player.transform, 30f);
         Run(0.5f);
 
         trigger.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
@@ -36,6 +38,7 @@ public class SceneGlueTests : GameTest
         Assert.True(gate.GetComponent<Animator>().GetBool("Open"));
         Assert.Equal(-20f, gate.transform.GetChild(0).position.y);
         Assert.True(Vector3.Distance(player.transform.position, shadow.transform.position) < 0.01f);
+        Assert.Equal(new Vector3(0f, 30f, 10f), marker.transform.position);
     }
 
     [Theory]
@@ -48,5 +51,15 @@ public class SceneGlueTests : GameTest
         animator.GetComponent<Animator>().SetBool("Open", !open);
         animator.SetBool(ops);
         Assert.Equal(open, animator.GetComponent<Animator>().GetBool("Open"));
+    }
+
+    [Fact]
+    public void FogOffTurnsTheFogOff()
+    {
+        var fog = new GameObject("Fog").AddComponent<FogSettings>();
+        fog.FogBlue();
+        Assert.True(RenderSettings.fog);
+        fog.FogOff();
+        Assert.False(RenderSettings.fog);
     }
 }

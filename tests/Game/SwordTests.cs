@@ -20,7 +20,8 @@ public class SwordTests : WeaponsScene
     [InlineData(3f, 4.33f)]
     [InlineData(5f, 6.4f)]
     [InlineData(12f, 25f)]
-    public void HoldingTheButtonDrawsASwordThatCutsHarderTheFasterItSwings(float speed, float damage)
+    [InlineData(5f, 6.4f, true)]
+    public void HoldingTheButtonDrawsASwordThatCutsHarderTheFasterItSwings(float speed, float damage, bool throughArmour = false)
     {
         PlayerSword sword = null;
         var stage = Build(s => sword = Sword(s));
@@ -38,6 +39,14 @@ public class SwordTests : WeaponsScene
         hitable.onHit.AddListener(h => hit = h);
         Run(1f / 60f);
         sword.SendMessage("OnTriggerEnter", enemy.AddComponent<SphereCollider>());
+        if (throughArmour)
+        {
+            // An armour plate the sword can't cut, touched after the enemy.
+            var plate = stage.Obj("Plate").AddComponent<Hitable>();
+            plate.sidearmDamageMultiplier = 0f;
+            plate.onHit.AddListener(plate.gameObject.AddComponent<Breakable>().GotHit);
+            sword.SendMessage("OnTriggerEnter", plate.gameObject.AddComponent<SphereCollider>());
+        }
         // The swing cuts with the edge: the smear plane stands along the blade and faces the way the edge moves.
         sword.smearObject.localRotation = Quaternion.LookRotation(Vector3.up, Vector3.forward);
         sword.sweetSpot.position += sword.sweetSpot.up * speed / 60f;

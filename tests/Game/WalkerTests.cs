@@ -17,14 +17,13 @@ public class WalkerTests : GameTest
         return mount;
     }
 
-    [Fact]
-    public void WalkerPerchesByStageFiresMissilesAndLeapsWhenTheRiderNears()
+    /// <summary>A walker prefab with a perch, a cannon and a missile launcher, and one variant with the given weapons.</summary>
+    GameObject Walker(string variant, QuadWeapons weapons)
     {
-        SceneManager.LoadScene("Stage3Coast");
         var prefab = EnemyScene.Enemy(stage, "Walker", typeof(QuadPartManager), typeof(QuadBehavior),
             typeof(BasicQuadMovement), typeof(Animator), typeof(AudioSource), typeof(QuadFireControl));
-        var config = EnemyScene.Config<QuadConfiguration>(prefab, "missile", 250);
-        config.weapons = QuadWeapons.Missile;
+        var config = EnemyScene.Config<QuadConfiguration>(prefab, variant, 250);
+        config.weapons = weapons;
         config.rightTurret = TurretWeapon.Missile;
         var parts = prefab.GetComponent<QuadPartManager>();
         parts.rightTurretMount = Mount(stage, prefab);
@@ -58,8 +57,14 @@ public class WalkerTests : GameTest
         fire.controlledFireables = new Fireable[] { missile };
         stage.Activate();
         Run(0.1f);
+        return prefab;
+    }
 
-        var walker = Spawn(prefab, "missile", 120f, new Vector3(8f, 6f, 0f));
+    [Fact]
+    public void WalkerPerchesByStageFiresMissilesAndLeapsWhenTheRiderNears()
+    {
+        SceneManager.LoadScene("Stage3Coast");
+        var walker = Spawn(Walker("missile", QuadWeapons.Missile), "missile", 120f, new Vector3(8f, 6f, 0f));
         var walkerAnim = walker.GetComponentInChildren<QuadAnimationController>();
         // The animator starts the walker in its perched sniper state.
         walkerAnim.GetComponent<Animator>().SetBool("SniperMode", true);
@@ -87,6 +92,18 @@ public class WalkerTests : GameTest
         Run(0.6f);
         Assert.True(placedPerch == null);
         SceneManager.LoadScene("");
+    }
+
+    [Fact]
+    public void RunningWalkerFiresItsCannonWhileTheWeaponsThatOverrideItAreOff()
+    {
+        var walker = Spawn(Walker("cannon", 0), "cannon", 30f, Vector3.zero).transform.Find("Body");
+        var cannon = walker.GetComponent<QuadFireControl>().basicFire;
+        cannon.animationTrigger = "CannonFire";
+        cannon.fireRate = 0.5f;
+        cannon.maxFireAngle = 180f;
+        Run(0.6f);
+        Assert.True(walker.GetComponent<Animator>().GetBool("CannonFire"));
     }
 
     [Fact]
@@ -144,6 +161,7 @@ public class WalkerTests : GameTest
         config.cargoSpawner = 1;
         config.leftDoorSpawner = 2;
         config.underLeftTurret = TurretWeapon.Missile;
+        config.sideLeftTurret = TurretWeapon.Eye;
         var parts = prefab.GetComponent<MantaPartManager>();
         parts.underLeftTurretMount = Mount(stage, prefab);
         parts.underRightTurretMount = Mount(stage, prefab);
@@ -170,6 +188,7 @@ public class WalkerTests : GameTest
         Assert.True(cargo.activeSelf && leftDoor.activeSelf);
         Assert.False(parts.cargoDoors.GetChild(1).gameObject.activeSelf || parts.leftDoors.GetChild(0).gameObject.activeSelf);
         Assert.True(parts.underLeftTurretMount.transform.Find("stationary").gameObject.activeSelf);
+        Assert.True(parts.sideLeftTurretMount.transform.Find("sphere").gameObject.activeSelf);
         Run(1.1f);
         Assert.True(cargo.GetComponent<Animator>().GetBool("Open") && leftDoor.GetComponent<Animator>().GetBool("Open"));
 
