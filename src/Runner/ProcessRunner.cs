@@ -17,7 +17,9 @@ namespace Runner
         {
             var process = new Process
             {
-                StartInfo = new ProcessStartInfo(parameter.Command, parameter.Arguments)
+                // The arguments make one command line, which the started program splits again; this is
+                // what turns the tripled quotes of {parametersJson} back into plain ones.
+                StartInfo = new ProcessStartInfo(parameter.Command, string.Join(" ", parameter.Arguments))
                 {
                     WorkingDirectory = parameter.Directory,
                     RedirectStandardOutput = true,

@@ -33,8 +33,9 @@ namespace Tests.ScriptRunner
 
         private void WriteShellScript(string name, string shellCode, string extraArguments = "", string parameters = "")
         {
+            File.WriteAllText(Path.Join(scriptsDirectory, name + ".sh"), shellCode);
             WriteDefinition(name + ".definition.json",
-                $$"""{"Name":"{{name}}","Command":"/bin/sh","Arguments":["-c","{{shellCode}}","sh"{{extraArguments}}],"Parameters":[{{parameters}}]}""");
+                $$"""{"Name":"{{name}}","Command":"/bin/sh","Arguments":["{{name}}.sh"{{extraArguments}}],"Parameters":[{{parameters}}]}""");
         }
 
         private ProcessRunnerService NewService() => new(logger, new LanguageService(preferences), preferences);
@@ -71,7 +72,7 @@ namespace Tests.ScriptRunner
         public void ARunWritesTheParametersFillsThePlaceholdersStreamsOutputAndReportsTheExitCode()
         {
             WriteShellScript("Params",
-                """cat \"$1\"; echo; printf '%s\\n' \"$2\" \"$3\" \"$4\"; pwd; echo oops >&2; exit 3""",
+                """cat "$1"; echo; printf '%s\n' "$2" "$3" "$4"; pwd; echo oops >&2; exit 3""",
                 ""","{parametersJsonFileName}","{message}","x{message}","{parametersJson}" """,
                 """
                 {"Name":"message","Type":"select","Value":"hello"},
@@ -89,7 +90,7 @@ namespace Tests.ScriptRunner
             Assert.True(callback.Done.Wait(10000));
             var json = """{"message":"hello","text":"a\nb","files":["f1","f2"],"flag":true,"count":42,"folder":"C:\\x"}""";
             Assert.Equal(json, File.ReadAllText(Path.Join("temp", "parameters.json")));
-            Assert.Equal([json, "hello", "x{message}", json.Replace("\"", "\"\"\""), scriptsDirectory], callback.Lines.Where(l => l != "oops"));
+            Assert.Equal([json, "hello", "x{message}", json, scriptsDirectory], callback.Lines.Where(l => l != "oops"));
             Assert.Contains("oops", callback.Lines);
             Assert.Equal(3, callback.ExitCode);
             Assert.Equal(RunnerState.Finished, service.Runner.State);
