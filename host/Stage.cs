@@ -31,10 +31,10 @@ public class Stage
     /// <summary>
     /// The whole stage: road, player, music, score and a wave handler with a basic enemy.
     /// </summary>
-    public static Stage Build(float roadLength = 6000f)
+    public static Stage Build()
     {
         var stage = new Stage();
-        stage.AddRoad(roadLength);
+        stage.AddRoad(6000f);
         stage.AddPlayer();
         stage.Music = Add<FMODMusicManager>(stage.Obj("Music"));
         stage.Score = Add<ScoreEvaluator>(stage.Obj("Score"));
@@ -217,12 +217,17 @@ public class Stage
         var radar = Add<ProximityUI>(Obj("Radar", Player.bike));
         radar.rangeFinders = new[] { new RangeFinder { range = 100f }, new RangeFinder { range = 300f } };
         foreach (var finder in radar.rangeFinders) finder.background = Obj("RangeBackground", radar.gameObject);
-        var icon = new GameObject("DroneIcon", typeof(RectTransform), typeof(Image), typeof(TrackedVehicle));
-        icon.transform.SetParent(Prefab("Icons").transform, false);
-        radar.aerialDroneIcon = icon.transform;
-        var trafficIcon = new GameObject("TrafficIcon", typeof(RectTransform), typeof(Image), typeof(TrackedVehicle));
-        trafficIcon.transform.SetParent(icon.transform.parent, false);
-        radar.trafficIcon = trafficIcon.transform;
+        var icons = Prefab("Icons").transform;
+        radar.aerialDroneIcon = Icon("DroneIcon", icons);
+        radar.trafficIcon = Icon("TrafficIcon", icons);
+    }
+
+    /// <summary>A radar icon prefab: a UI image that tracks one vehicle.</summary>
+    static Transform Icon(string name, Transform holder)
+    {
+        var icon = new GameObject(name, typeof(RectTransform), typeof(Image), typeof(TrackedVehicle));
+        icon.transform.SetParent(holder, false);
+        return icon.transform;
     }
 
     /// <summary>
@@ -239,7 +244,7 @@ public class Stage
     }
 
     /// <summary>
-    /// A wave handler with one wave whose groups spawn the basic enemy.
+    /// A wave handler with three waves whose groups spawn the basic enemy.
     /// </summary>
     public void AddWaves()
     {

@@ -6,7 +6,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
 
 namespace UnityEngine
 {
@@ -217,7 +216,7 @@ namespace UnityEngine
         static bool Ready(Coroutine co) => co.waiting switch
         {
             _ when co.frame == Time.frameCount => false,
-            WaitForSeconds w => Time.time >= co.resumeAt,
+            WaitForSeconds => Time.time >= co.resumeAt,
             CustomYieldInstruction c => !c.keepWaiting,
             Coroutine other => !other.running,
 

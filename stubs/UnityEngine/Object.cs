@@ -58,12 +58,8 @@ namespace UnityEngine
         {
             var (clone, go) = Clone(original);
             var source = ((original as GameObject)?.transform ?? (original as Component)?.transform);
-            if (parent != null && instantiateInWorldSpace)
-            {
-                go.transform.SetParent(parent, false);
-                go.transform.SetPositionAndRotation(source.position, source.rotation);
-            }
-            else go.transform.SetParent(parent, false);
+            go.transform.SetParent(parent, false);
+            if (parent != null && instantiateInWorldSpace) go.transform.SetPositionAndRotation(source.position, source.rotation);
             Engine.Activate(go.transform);
             return clone;
         }
