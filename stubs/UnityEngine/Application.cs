@@ -11,8 +11,9 @@ namespace UnityEngine
         public static event LogCallback logMessageReceived;
         public static event Action quitting;
 
+        // One folder per user, as Unity's is per user and product, so a save outlives the run.
         public static string persistentDataPath =>
-            Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "unity-persistent-" + Environment.ProcessId)).FullName;
+            Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "unity-persistent")).FullName;
         public static string version => "1.0";
         public static SystemLanguage systemLanguage => SystemLanguage.English;
         public static bool isFocused => true;

@@ -27,4 +27,12 @@ public class BootTests : GameTest
             Application.quitting -= quit;
         }
     }
+
+    [Fact]
+    public void TheStartEndsOnTheRefusalBeforeTheStage()
+    {
+        Assert.Equal(0, Program.Main());
+        Assert.Contains(Logs, log => log.StartsWith("You are not entitled to use this app."));
+        Assert.Empty(Object.FindObjectsOfType<Player>(true));
+    }
 }
