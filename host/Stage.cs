@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using PathCreation;
 using UnityEditor.Events;
@@ -81,8 +82,8 @@ public class Stage
     }
 
     /// <summary>
-    /// The player rig that Player and its parts look up: follower, mover, bike, head, hands, handlebar guns,
-    /// main gun, collision, slow motion and the health and rush meters.
+    /// The player rig that Player and its parts look up: follower, mover, bike, head, hands with their menu
+    /// pointers, handlebar guns, grenade dispenser, main gun, collision, slow motion and the health and rush meters.
     /// </summary>
     public void AddPlayer()
     {
@@ -141,8 +142,26 @@ public class Stage
         // As the scene binds it, a trigger pulled while a hand grips its handlebar fires the main gun.
         RightGun.onTriggerDownAttached.AddListener(mainGun.FireMainGun);
         LeftGun.onTriggerDownAttached.AddListener(mainGun.FireMainGun);
-        RightHand = Hand("RightHand", trackingSpace, true, RightGun);
-        LeftHand = Hand("LeftHand", trackingSpace, false, LeftGun);
+        var grenades = GrenadeDispenser(bike);
+        RightHand = Hand("RightHand", trackingSpace, true, RightGun, grenades);
+        LeftHand = Hand("LeftHand", trackingSpace, false, LeftGun, grenades);
+        // Each hand's menu pointer hands the menu over to the other's.
+        (RightHand.menuPointer.other, LeftHand.menuPointer.other) = (LeftHand.menuPointer, RightHand.menuPointer);
+    }
+
+    /// <summary>
+    /// The bike's grenade dispenser, which either hand reaches for, and the grenade it hands out.
+    /// </summary>
+    GrenadeDispenser GrenadeDispenser(GameObject bike)
+    {
+        var explosion = Prefab("Explosion", typeof(Rigidbody), typeof(BursterExplosion));
+        var grenade = Prefab("Grenade", typeof(Animator), typeof(AudioSource), typeof(Grenade));
+        grenade.GetComponent<Grenade>().explosionPrefab = explosion.transform;
+        var holder = Obj("GrenadeDispenser", bike);
+        holder.AddComponent<Animator>();
+        var dispenser = Add<GrenadeDispenser>(holder);
+        dispenser.grenadePrefab = grenade.transform;
+        return dispenser;
     }
 
     Handlegun Sidearm(string name, GameObject rig, bool right)
@@ -177,7 +196,7 @@ public class Stage
         return gun;
     }
 
-    HandOVR Hand(string name, GameObject trackingSpace, bool right, Handlegun gun)
+    HandOVR Hand(string name, GameObject trackingSpace, bool right, Handlegun gun, GrenadeDispenser grenades)
     {
         var handObject = Obj(name, trackingSpace, "Hand");
         handObject.AddComponent<SphereCollider>();
@@ -186,7 +205,12 @@ public class Stage
         var hand = Add<HandOVR>(handObject);
         hand.isRightHand = right;
         hand.defaultGun = gun;
-        Add<HandToControllerTracking>(handObject);
+        hand.grenadeDispenser = grenades;
+        var tracking = Add<HandToControllerTracking>(handObject);
+        // The menu pointer sits on the hand model, whose animator holds the menu pose.
+        hand.menuPointer = Add<MenuPointer>(hand.handAnimator.gameObject);
+        hand.menuPointer.pointer.AddComponent<LineRenderer>();
+        hand.menuPointer.tracker = tracking;
         return hand;
     }
 
@@ -214,12 +238,15 @@ public class Stage
     /// </summary>
     public void AddRadar()
     {
-        var radar = Add<ProximityUI>(Obj("Radar", Player.bike));
+        var radar = Obj("Radar", Player.bike).AddComponent<ProximityUI>();
+        var icons = Prefab("Icons").transform;
+        foreach (var field in typeof(ProximityUI).GetFields().Where(f => f.Name.EndsWith("Icon")))
+        {
+            field.SetValue(radar, Icon(field.Name, icons));
+        }
+        Fill(radar);
         radar.rangeFinders = new[] { new RangeFinder { range = 100f }, new RangeFinder { range = 300f } };
         foreach (var finder in radar.rangeFinders) finder.background = Obj("RangeBackground", radar.gameObject);
-        var icons = Prefab("Icons").transform;
-        radar.aerialDroneIcon = Icon("DroneIcon", icons);
-        radar.trafficIcon = Icon("TrafficIcon", icons);
     }
 
     /// <summary>A radar icon prefab: a UI image that tracks one vehicle.</summary>

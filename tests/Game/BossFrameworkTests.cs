@@ -7,7 +7,8 @@ public class BossFrameworkTests : GameTest
     [Fact]
     public void BossSpawnsAfterItsCountdownRunsEachPhaseOnceAndIsDefeatedWhenDestroyed()
     {
-        var stage = BossScene.Build();
+        var stage = Stage.Build();
+        stage.Waves.waves = new EnemyWave[0]; // a boss's stage runs no story waves
         var body = BossScene.Boss(stage, typeof(EnemyMovement), typeof(BossPhaseController), typeof(BossPhaseSwitcher));
         body.GetComponent<BossPhaseSwitcher>().phaseController = body.GetComponent<BossPhaseController>();
         var profile = Stage.Add<WaveEnemy>(stage.Obj("BossSpawner"));

@@ -6,21 +6,12 @@ public class GrenadeTests : WeaponsScene
 {
     static Stage WithDispenser(int carried, out GrenadeDispenser dispenser, string scene = "Industrial")
     {
-        GrenadeDispenser made = null;
         var stage = Build(s =>
         {
-            var explosion = s.Prefab("Explosion", typeof(Rigidbody), typeof(BursterExplosion));
-            var grenade = s.Prefab("Grenade", typeof(Animator), typeof(AudioSource), typeof(Grenade));
-            grenade.GetComponent<Grenade>().explosionPrefab = explosion.transform;
-            var holder = s.Obj("GrenadeDispenser", s.Player.bike);
-            holder.AddComponent<Animator>();
-            made = Stage.Add<GrenadeDispenser>(holder);
-            made.grenadePrefab = grenade.transform;
-            s.RightHand.grenadeDispenser = made;
             Player.GrenadeCount = carried;
             UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
         });
-        dispenser = made;
+        dispenser = stage.RightHand.grenadeDispenser;
         return stage;
     }
 

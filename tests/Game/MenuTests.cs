@@ -44,9 +44,6 @@ public class MenuTests : MenuScene
         var menu = AddMenu(stage, title: false);
         // B in play offers the hand a grenade, from the dispenser the scene holds.
         Player.GrenadeCount = 0;
-        var grenades = stage.Obj("GrenadeDispenser");
-        grenades.AddComponent<Animator>();
-        stage.RightHand.grenadeDispenser = Stage.Add<GrenadeDispenser>(grenades);
         stage.Activate();
         Run(0.5f);
         try
@@ -62,6 +59,11 @@ public class MenuTests : MenuScene
             Assert.Equal(0f, Time.timeScale);
             menu.MenuOpenComplete();
             Run(0.1f);
+            Assert.True(menu.mainMenu.activeSelf);
+            // The trigger presses what the hand's menu pointer highlights: nothing, as no ray hits here.
+            OVRInput.Set(OVRInput.Axis1D.PrimaryIndexTrigger, OVRInput.Controller.RTouch, 1f);
+            Run(0.1f);
+            OVRInput.Set(OVRInput.Axis1D.PrimaryIndexTrigger, OVRInput.Controller.RTouch, 0f);
             Assert.True(menu.mainMenu.activeSelf);
 
             // B backs out of the main menu, which closes it.

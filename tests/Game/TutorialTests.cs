@@ -34,8 +34,7 @@ public class TutorialTests : GameTest
         tutorial.transformers.AddComponent<RoadsideRepeatedPlacement>().prefabs = new[] { stage.Prefab("Transformer") };
         tutorial.lockIndicator = Stage.Add<LockOnIndicator>(stage.Obj("Lock"));
         stage.Player.head.AddComponent<Camera>();
-        tutorial.grenadeDispenser = Stage.Add<GrenadeDispenser>(stage.Obj("Dispenser"));
-        tutorial.grenadeDispenser.gameObject.AddComponent<Animator>();
+        tutorial.grenadeDispenser = stage.RightHand.grenadeDispenser;
         (tutorial.rushMeterUI, tutorial.comboMeterUI, tutorial.healthMeterUI) = (stage.Meter("Rush", go), stage.Score.comboMeter, stage.Player.healthMeter);
         return tutorial;
     }
