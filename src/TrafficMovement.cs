@@ -66,11 +66,12 @@ public class TrafficMovement : MonoBehaviour {
         set
         {
             lane = value;
-            // Lane numbers are clamped: a caller stepping past an edge stays in that edge lane.
+            // Lane numbers wrap instead of clamping: 0 becomes Lanes and Lanes + 1 becomes 1, so a
+            // caller stepping past an edge ends up in the opposite edge lane.
             if (value < 1)
-                lane = 1;
-            else if (value > IncrementalRoadMesh.Lanes)
                 lane = IncrementalRoadMesh.Lanes;
+            else if (value > IncrementalRoadMesh.Lanes)
+                lane = 1;
         }
     }
     /// <summary>

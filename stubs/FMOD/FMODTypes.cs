@@ -10,22 +10,12 @@ namespace FMOD.Studio
 {
     public enum STOP_MODE { ALLOW_FADEOUT, IMMEDIATE }
 
-    public enum PLAYBACK_STATE { PLAYING, STOPPED }
-
-    /// <summary>The studio system: keeps its global parameters and its buses' volumes.</summary>
+    /// <summary>The studio system: takes its global parameters and keeps its buses' volumes.</summary>
     public class System
     {
-        readonly global::System.Collections.Generic.Dictionary<string, float> parameters = new();
         readonly global::System.Collections.Generic.Dictionary<string, Bus> buses = new();
 
-        public RESULT setParameterByName(string name, float value)
-        {
-            parameters[name] = value;
-            return RESULT.OK;
-        }
-
-        public RESULT getParameterByName(string name, out float value) =>
-            parameters.TryGetValue(name, out value) ? RESULT.OK : RESULT.ERR_INVALID_PARAM;
+        public RESULT setParameterByName(string name, float value) => RESULT.OK;
 
         public RESULT getBus(string path, out Bus bus)
         {

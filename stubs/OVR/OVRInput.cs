@@ -1,5 +1,6 @@
 // Stand-in for the Oculus Integration's OVRInput: reads controller state that a test or host sets with the
-// stand-in's hooks Set(control, controller, value) and SetControllerPositionTracked; vibration is kept for GetControllerVibration.
+// stand-in's hook Set(control, controller, value); no controller reports its position tracked; vibration is kept as
+// it is set.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -18,14 +19,11 @@ public static class OVRInput
     public static bool Get(Button button, Controller controller) => Read<bool>(button, controller);
     public static float Get(Axis1D axis, Controller controller) => Read<float>(axis, controller);
     public static Vector2 Get(Axis2D axis, Controller controller) => Read<Vector2>(axis, controller);
-    public static bool GetControllerPositionTracked(Controller controller) => Read<bool>("tracked", controller);
-    public static (float frequency, float amplitude) GetControllerVibration(Controller controller) =>
-        Read<(float, float)>("vibration", controller);
+    public static bool GetControllerPositionTracked(Controller controller) => false;
 
     public static void Set(Button button, Controller controller, bool value) => state[(button, controller)] = value;
     public static void Set(Axis1D axis, Controller controller, float value) => state[(axis, controller)] = value;
     public static void Set(Axis2D axis, Controller controller, Vector2 value) => state[(axis, controller)] = value;
-    public static void SetControllerPositionTracked(Controller controller, bool tracked) => state[("tracked", controller)] = tracked;
 
     public static void SetControllerVibration(float frequency, float amplitude, Controller controller) =>
         state[("vibration", controller)] = (frequency, amplitude);

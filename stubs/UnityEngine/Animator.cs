@@ -1,5 +1,5 @@
-// Stand-in for Unity's Animator: nothing is animated here; it keeps the parameters, triggers and states set on it and
-// reports them back. Animation events are sent by the host or a test, as Unity's Animator would.
+// Stand-in for Unity's Animator: nothing is animated here; it keeps the parameters and triggers set on it and reports
+// them back. Animation events are sent by the host or a test, as Unity's Animator would.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,7 +10,6 @@ namespace UnityEngine
 
         public float speed { get; set; } = 1f;
         public AnimatorUpdateMode updateMode { get; set; }
-        public string playedState { get; private set; }
 
         public void SetBool(string name, bool value) => parameters[name] = value;
         public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
@@ -20,8 +19,7 @@ namespace UnityEngine
         public int GetInteger(string name) => parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
         public void SetTrigger(string name) => parameters[name] = true;
         public void ResetTrigger(string name) => parameters[name] = false;
-        public void Play(string stateName) => playedState = stateName;
-        public void Play(string stateName, int layer, float normalizedTime) => playedState = stateName;
+        public void Play(string stateName, int layer, float normalizedTime) { }
     }
 
     public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }

@@ -1,6 +1,6 @@
 // Stand-in for Unity's player loop: the scene's objects, the messages Unity sends by name, coroutines and destruction.
-// Engine.Step(deltaTime) is the one host-side addition: it advances one frame (fixed updates, Update, coroutines,
-// LateUpdate, end of frame) by the given unscaled seconds.
+// Engine.Step(deltaTime), one of the host-side additions the README lists, advances one frame (fixed updates, Update,
+// coroutines, LateUpdate, end of frame) by the given unscaled seconds.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -13,8 +13,5 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(IEnumerator routine) => Engine.coroutines.RemoveAll(c => c.owner == this && c.stack.Contains(routine));
-        public void StopAllCoroutines() => Engine.coroutines.RemoveAll(c => c.owner == this);
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

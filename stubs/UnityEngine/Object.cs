@@ -20,8 +20,6 @@ namespace UnityEngine
             set { if (this is Component c) c.gameObject.name = value; else objectName = value; }
         }
 
-        public HideFlags hideFlags { get; set; }
-
         public int GetInstanceID() => instanceId;
 
         public override string ToString() => name + " (" + GetType().FullName + ")";
@@ -164,6 +162,4 @@ namespace UnityEngine
             return copy;
         }
     }
-
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
 }

@@ -1,5 +1,5 @@
-// Stand-in for Unity's ParticleSystem: nothing is simulated here; it keeps its play state, emitted count and the
-// module values set on it.
+// Stand-in for Unity's ParticleSystem: nothing is simulated or emitted here; it keeps its play state and the module
+// values set on it.
 namespace UnityEngine
 {
     public class ParticleSystem : Component
@@ -8,14 +8,13 @@ namespace UnityEngine
         MinMaxCurve startSize = 1f, startLifetime = 5f;
 
         public bool isPlaying { get; private set; }
-        public int emitted { get; private set; }
         public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule(this);
 
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
         public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior) => isPlaying = false;
-        public void Emit(int count) => emitted += count;
+        public void Emit(int count) { }
 
         public struct MainModule
         {

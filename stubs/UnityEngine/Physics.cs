@@ -47,8 +47,7 @@ namespace UnityEngine
         public static implicit operator LayerMask(int i) => new LayerMask { mask = i };
 
         static readonly string[] names = new string[32];
-        public static int NameToLayer(string layerName) => System.Array.IndexOf(names, layerName);
-        public static string LayerToName(int layer) => names[layer] ?? "";
+        static int NameToLayer(string layerName) => System.Array.IndexOf(names, layerName);
 
         public static int GetMask(params string[] layerNames)
         {
@@ -88,11 +87,10 @@ namespace UnityEngine
         FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
     }
 
-    // Keeps what is set on it; forces change its velocity at once, and Move* moves its transform.
+    // Keeps what is set on it; forces change its velocity at once, torque turns nothing, and Move* moves its transform.
     public class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
         public float mass { get; set; } = 1f;
         public float drag { get; set; }
         public float angularDrag { get; set; } = 0.05f;
@@ -103,12 +101,11 @@ namespace UnityEngine
         public CollisionDetectionMode collisionDetectionMode { get; set; }
         public RigidbodyInterpolation interpolation { get; set; }
         public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => velocity += Change(force, mode);
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) => AddForce(force, mode);
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) => angularVelocity += Change(torque, mode);
-        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) => AddTorque(transform.TransformDirection(torque), mode);
+        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { }
+        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { }
         public void MovePosition(Vector3 position) => transform.position = position;
         public void MoveRotation(Quaternion rot) => transform.rotation = rot;
 

@@ -16,7 +16,6 @@ namespace UnityEngine
     {
         readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        readonly Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
 
         public Material() { }
         public Material(Shader shader) { }
@@ -25,28 +24,22 @@ namespace UnityEngine
             name = source.name;
             colors = new Dictionary<string, Color>(source.colors);
             floats = new Dictionary<string, float>(source.floats);
-            vectors = new Dictionary<string, Vector4>(source.vectors);
         }
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Vector2 mainTextureScale { get; set; } = new Vector2(1f, 1f);
-        public bool HasProperty(string name) => colors.ContainsKey(name) || floats.ContainsKey(name) || vectors.ContainsKey(name);
+        public bool HasProperty(string name) => colors.ContainsKey(name) || floats.ContainsKey(name);
         public void SetColor(string name, Color value) => colors[name] = value;
         public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : Color.white;
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out var f) ? f : 0f;
-        public void SetVector(string name, Vector4 value) => vectors[name] = value;
     }
 
     public class MaterialPropertyBlock
     {
         internal readonly Dictionary<string, object> values = new Dictionary<string, object>();
         public void SetColor(string name, Color value) => values[name] = value;
-        public void SetFloat(string name, float value) => values[name] = value;
         public void SetVector(string name, Vector4 value) => values[name] = value;
-        public Color GetColor(string name) => values.TryGetValue(name, out var v) ? (Color)v : default;
-        public float GetFloat(string name) => values.TryGetValue(name, out var v) ? (float)v : 0f;
-        public void Clear() => values.Clear();
     }
 
     public class Renderer : Component
@@ -106,15 +99,12 @@ namespace UnityEngine
         public float widthMultiplier { get; set; } = 1f;
         public Gradient colorGradient { get; set; } = new Gradient();
         public void SetPosition(int index, Vector3 position) => positions[index] = position;
-        public Vector3 GetPosition(int index) => positions[index];
         public void SetPositions(Vector3[] newPositions) => positions = (Vector3[])newPositions.Clone();
     }
 
     public class TrailRenderer : Renderer
     {
         public bool emitting { get; set; } = true;
-        public float time { get; set; } = 5f;
-        public void Clear() { }
     }
 
     public class Mesh : Object
@@ -123,50 +113,31 @@ namespace UnityEngine
         public Vector3[] normals { get; set; } = new Vector3[0];
         public Vector2[] uv { get; set; } = new Vector2[0];
         public int subMeshCount { get; set; } = 1;
-        public Bounds bounds { get; private set; }
-        readonly Dictionary<int, int[]> triangles = new Dictionary<int, int[]>();
 
         public void Clear()
         {
             vertices = new Vector3[0];
             normals = new Vector3[0];
             uv = new Vector2[0];
-            triangles.Clear();
         }
 
-        public void SetTriangles(int[] triangles, int submesh) => this.triangles[submesh] = triangles;
-        public int[] GetTriangles(int submesh) => triangles.TryGetValue(submesh, out var t) ? t : new int[0];
-
-        public void RecalculateBounds()
-        {
-            if (vertices.Length == 0) { bounds = default; return; }
-            Vector3 min = vertices[0], max = vertices[0];
-            foreach (var v in vertices)
-            {
-                min = new Vector3(Mathf.Min(min.x, v.x), Mathf.Min(min.y, v.y), Mathf.Min(min.z, v.z));
-                max = new Vector3(Mathf.Max(max.x, v.x), Mathf.Max(max.y, v.y), Mathf.Max(max.z, v.z));
-            }
-            bounds = new Bounds((min + max) / 2f, max - min);
-        }
+        public void SetTriangles(int[] triangles, int submesh) { }
+        public void RecalculateBounds() { }
     }
 
     public class MeshFilter : Component
     {
         public Mesh sharedMesh { get; set; }
-        public Mesh mesh { get => sharedMesh ??= new Mesh(); set => sharedMesh = value; }
     }
 
     public class Light : Behaviour
     {
         public Color color { get; set; } = Color.white;
-        public float intensity { get; set; } = 1f;
-        public float range { get; set; } = 10f;
     }
 
     public class Camera : Behaviour
     {
         public static Camera main => System.Array.Find(FindObjectsOfType<Camera>(), c => c.CompareTag("MainCamera"));
-        public DepthTextureMode depthTextureMode { get; set; }
     }
 
     [System.Flags]

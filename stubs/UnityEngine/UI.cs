@@ -2,7 +2,6 @@
 namespace UnityEngine
 {
     public class RectTransform : Transform { }
-    public class Sprite : Object { }
 }
 
 namespace UnityEngine.UI
@@ -21,7 +20,6 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
-        public Sprite sprite { get; set; }
         public float fillAmount { get; set; } = 1f;
     }
 }

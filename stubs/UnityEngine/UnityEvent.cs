@@ -17,7 +17,6 @@ namespace UnityEngine.Events
         internal readonly List<(Delegate call, Object argument)> calls = new List<(Delegate, Object)>();
 
         List<Delegate> Persistent => calls.Select(c => c.call).Where(c => c.Target is Object).ToList();
-        public int GetPersistentEventCount() => Persistent.Count;
         public Object GetPersistentTarget(int index) => index < Persistent.Count ? (Object)Persistent[index].Target : null;
         public string GetPersistentMethodName(int index) => index < Persistent.Count ? Persistent[index].Method.Name : "";
 
@@ -38,14 +37,12 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => calls.Add((call, null));
-        public void RemoveListener(UnityAction call) => calls.Remove((call, null));
         public void Invoke() => Call(null);
     }
 
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => calls.Add((call, null));
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove((call, null));
         public void Invoke(T0 arg0) => Call(new object[] { arg0 });
     }
 }

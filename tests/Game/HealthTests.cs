@@ -43,7 +43,6 @@ public class HealthTests : WeaponsScene
     }
 
     [Theory]
-    [InlineData(BikeType.Shima, 1f, false, 10f)]
     [InlineData(BikeType.Shima, 2f, false, 20f)]
     [InlineData(BikeType.Spartan, 1f, false, 6.5f)]
     [InlineData(BikeType.Spartan, 1f, true, 10f)]

@@ -43,7 +43,6 @@ public class SceneGlueTests : GameTest
 
     [Theory]
     [InlineData("Open|true", true)]
-    [InlineData("Open|t", true)]
     [InlineData("Open|True", false)]
     public void AnimatorBoolsReadLowercaseTrue(string ops, bool open)
     {

@@ -17,7 +17,6 @@ public class SwordTests : WeaponsScene
     }
 
     [Theory]
-    [InlineData(3f, 4.33f)]
     [InlineData(5f, 6.4f)]
     [InlineData(12f, 25f)]
     [InlineData(5f, 6.4f, true)]

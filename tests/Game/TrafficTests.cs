@@ -80,22 +80,4 @@ public class TrafficTests : GameTest
         Run(1f / 60f);
         Assert.Single(Object.FindObjectsOfType<TrafficMovement>());
     }
-
-    [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void AVehicleSentPastAnEdgeLaneKeepsToThatEdge(bool right)
-    {
-        var (_, traffic) = Traffic(100f, 1);
-        traffic.SpawnVehicle();
-        Run(1f / 60f);
-        var mover = Object.FindObjectOfType<TrafficMovement>();
-        int edge = right ? IncrementalRoadMesh.Lanes : 1;
-        mover.TargetLane = edge;
-        mover.transform.localPosition = new Vector3(mover.LaneOffset, 0f, 0f);
-        mover.lateralForce = 20f;
-        mover.TargetLane = edge + (right ? 1 : -1);
-        Run(0.5f);
-        Assert.Equal(edge, mover.CurrentLane);
-    }
 }

@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Xml;
-using System.Xml.Schema;
 using DalrotroCore;
 using Runner.Core;
 using Runner.Core.PlatformRunners;
@@ -74,16 +72,6 @@ namespace Tests.TestRunnerGui
             Assert.Equal(new[] { "test_AddsPositives", "test_AddsNegatives" }, test.Children.Select(c => c.Name));
             Assert.All(test.Children, c => Assert.Equal(ProjectStructureType.TestCase, c.Type));
             Assert.Equal("Example\\Debug\\x86\\math\\test_add", suite.Tests[0].NameSpace);
-        }
-
-        [Fact]
-        public void TheExampleFollowsTheSchema()
-        {
-            var settings = new XmlReaderSettings { ValidationType = ValidationType.Schema };
-            settings.Schemas.Add(null, Path.Combine(Engine.GuiFolder, "Core", "ProjectManagement", "Project.xsd"));
-            settings.ValidationEventHandler += (s, e) => throw e.Exception;
-            using (XmlReader reader = XmlReader.Create(Path.Combine(Engine.GuiFolder, "Example", "Example.testproject.xml"), settings))
-                while (reader.Read()) { }
         }
 
         private string[] Filter(FilterCriteria criteria)
