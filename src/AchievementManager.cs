@@ -228,6 +228,7 @@ public class AchievementManager : MonoBehaviour
             return;
         
         SteamUserStats.SetAchievement(achievement);
+        _storeStats = true;
         // This must be added before CheckAllAchiever runs. When the nested Unlock("everything")
         // call repeats, the IsUnlocked guard then stops it.
         unlockedAchievements.Add(achievement);

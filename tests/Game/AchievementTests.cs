@@ -53,6 +53,8 @@ public class AchievementTests : GameTest
         Assert.False(InSteam("everything"));
         AchievementManager.Unlock(all[0]);
         Assert.True(InSteam("everything"));
+        Run(0.1f);
+        Assert.Contains("StoreStats - success", Logs);
     }
 
     [Theory]
