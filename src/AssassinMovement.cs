@@ -42,6 +42,7 @@ public class AssassinMovement : EnemyMovement
 	public AudioClip skidClip;
 
 	private AudioSource moveAudio;
+	private bool isSkidding;
 
 	private AssassinAnimationController animController;
 	private AssassinBehavior behavior;
@@ -125,11 +126,13 @@ public class AssassinMovement : EnemyMovement
 
 		// A skid sound plays when the actual sideways velocity opposes the steering direction by
 		// more than 2 units.
-		if ((localVelocity.x > 2f && lateralMoveDirection < 0f) ||
-			(localVelocity.x < -2f && lateralMoveDirection > 0f))
+		bool skidding = (localVelocity.x > 2f && lateralMoveDirection < 0f) ||
+			(localVelocity.x < -2f && lateralMoveDirection > 0f);
+		if (skidding && !isSkidding)
 		{
 			moveAudio.PlayOneShot(skidClip);
 		}
+		isSkidding = skidding;
 	}
 
 	protected override void FixedUpdate()
