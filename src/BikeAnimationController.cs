@@ -51,6 +51,8 @@ public class BikeAnimationController : MonoBehaviour {
 	private float nextRevAllowedAt;
 	private bool isScreeching;
 	private bool ramped;
+	private float normalLineSize;
+	private Coroutine rampRoutine;
 
 	private ParticleSystem.MainModule mainSpeedLineModule;
 	private ParticleSystem.EmissionModule speedLineEmission;
@@ -115,7 +117,10 @@ public class BikeAnimationController : MonoBehaviour {
 
 	public void RampUp(float rate, float size, float duration) {
 		engineSource.PlayOneShot(overdriveRevClip);
-		StartCoroutine(Ramping(rate, size, duration));
+		if (rampRoutine != null) {
+			StopCoroutine(rampRoutine);
+		}
+		rampRoutine = StartCoroutine(Ramping(rate, size, duration));
 	}
 
 	/// <summary>
@@ -123,7 +128,9 @@ public class BikeAnimationController : MonoBehaviour {
 	/// </summary>
 	private IEnumerator Ramping(float rampedRate, float rampSize, float duration) {
 		// Only the constant start size is saved, so another size mode is not restored.
-		var normalSize = mainSpeedLineModule.startSize.constant;
+		if (!ramped) {
+			normalLineSize = mainSpeedLineModule.startSize.constant;
+		}
 		ramped = true;
 		speedLineEmission.rateOverTimeMultiplier = rampedRate;
 		mainSpeedLineModule.startSize = rampSize;
@@ -132,6 +139,6 @@ public class BikeAnimationController : MonoBehaviour {
 		ramped = false;
 		// Restores a multiplier of 1, not whatever value it had before.
 		speedLineEmission.rateOverTimeMultiplier = 1;
-		mainSpeedLineModule.startSize = normalSize;
+		mainSpeedLineModule.startSize = normalLineSize;
 	}
 }
