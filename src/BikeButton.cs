@@ -46,8 +46,8 @@ public class BikeButton : MonoBehaviour
         // While paused, trigger callbacks do not run, so pointer overlap is polled directly.
         if (Time.timeScale == 0 && canPressOnPause && Time.realtimeSinceStartup >= nextPressAllowed)
         {
-            hitCount = Physics.OverlapBoxNonAlloc(transform.position + pressArea.center,
-                pressArea.bounds.extents, hits, transform.rotation, pressingLayers,
+            hitCount = Physics.OverlapBoxNonAlloc(transform.TransformPoint(pressArea.center),
+                Vector3.Scale(pressArea.size * 0.5f, transform.lossyScale), hits, transform.rotation, pressingLayers,
                 QueryTriggerInteraction.Ignore); // checks whether any hit boxes are touching the button volume
             for (int i = 0; i < hitCount; ++i)
             {
