@@ -39,9 +39,8 @@ public class Can : Pickupable
             // Marks the can so the next FixedUpdate releases it after the hand lets go.
             dropped = true;
             AddTrackInfo(Actor.IsTracking());
+            Actor.handAnimator.SetBool("Grenade", false);
         }
-        // Runs even when Actor is null, unlike the block above.
-        Actor.handAnimator.SetBool("Grenade", false);
     }
 
     private void OnCollisionEnter(Collision collision)
