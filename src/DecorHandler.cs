@@ -61,11 +61,13 @@ public class DecorHandler : MonoBehaviour{
                         if (debugVisualizer) {
                             VisualizeBox.DrawBox(placementPoint, checkBoxHalfExtents, placementRotation, Color.cyan, checkInterval);
                         }
-                        if (Physics.OverlapBoxNonAlloc(placementPoint, checkBoxHalfExtents, foundPoints, placementRotation, mask, QueryTriggerInteraction.Ignore) > 0) {
-                            // The buffer is reused between calls, so stale colliders from an
-                            // earlier check can still be in it. Only points with no children are
+                        int foundCount = Physics.OverlapBoxNonAlloc(placementPoint, checkBoxHalfExtents, foundPoints, placementRotation, mask, QueryTriggerInteraction.Ignore);
+                        if (foundCount > 0) {
+                            // The buffer is reused between calls, so only the entries filled by
+                            // this check are read. Only points with no children are
                             // used.
-                            foreach (Collider point in foundPoints) {
+                            for (int i = 0; i < foundCount; i++) {
+                                Collider point = foundPoints[i];
                                 if (point != null) {
                                     if (point.transform.childCount <= 0) {
                                         if (signHandler) {
