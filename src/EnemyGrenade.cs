@@ -75,7 +75,7 @@ public class EnemyGrenade : EnemyBehavior
 		}
 
 		// Contact blast: within detonateProximity damage is always applied, with no timer check.
-		if ((Player.Bike.transform.position - transform.position).sqrMagnitude < (detonateProximity * detonateProximity))
+		if (!exploded && (Player.Bike.transform.position - transform.position).sqrMagnitude < (detonateProximity * detonateProximity))
 		{
 			Instantiate(explosionPrefab, transform.position + PlayerNextMove(explosionAheadOffset), transform.rotation);
 			Vector3 impactNormal = transform.position - Player.Bike.transform.position;
