@@ -18,10 +18,11 @@ public class Flak : MonoBehaviour
 
     public void Burst(Vector3 origin, float damage, LayerMask mask)
     {
+        System.Array.Clear(hits, 0, hits.Length);
         if (Physics.OverlapSphereNonAlloc(origin, radius, hits, mask, QueryTriggerInteraction.Ignore) > 0)
         {
-            // The whole buffer is walked, so entries beyond this burst's count may be colliders
-            // from an earlier burst.
+            // The whole buffer is walked; it is cleared before each burst, so entries beyond this
+            // burst's count are null and skipped.
             foreach (Collider collider in hits)
             {
                 if (collider == null)
