@@ -65,10 +65,10 @@ public class FollowUnderneath : MonoBehaviour
 				// with it.
 				relativeOffset = followedObject.right * positionOffset.x + followedObject.up * positionOffset.y + followedObject.forward * positionOffset.z;
 				transform.position = hits[0].point + relativeOffset;
-				// The object is tilted to match the surface normal, then the euler offset that was
-				// captured is added back on.
+				// The object takes the followed object's rotation plus the euler offset that was
+				// captured, then is tilted to match the surface normal.
+				transform.eulerAngles = followedObject.eulerAngles + rotationOffset;
 				transform.rotation = Quaternion.FromToRotation(transform.up, hits[0].normal) * transform.rotation;
-				transform.eulerAngles += rotationOffset;
 
 				// Check for call of change event.
 				if (onUnderneathChange != null && Time.time >= nextUnderneathChange && Mathf.Abs(hits[0].distance - prevUnderneathCallDistance) >= minDistanceForChange)
