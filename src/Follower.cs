@@ -69,6 +69,8 @@ public class Follower : MonoBehaviour {
 			// Unsubscribing here and clearing the flag makes the next Update subscribe again after
 			// re-enabling.
 			pathUpdated -= ApplyPathUpdate;
+		} else if (Player.PlayerPathCreator != null) {
+			Player.PlayerPathCreator.pathUpdated -= OnPathChanged;
 		}
 		initializedPath = false;
 	}
@@ -146,6 +148,7 @@ public class Follower : MonoBehaviour {
 	public void ConstrainMaxSpeed(float constrainSpeed, float until) {
 		constrainedMaxSpeed = constrainSpeed;
 		constrainedUntil = until;
+		TargetSpeed = targetSpeed;
 
 		// The current speed is clamped immediately as well, not only the target.
 		if (speed > constrainedMaxSpeed) {
