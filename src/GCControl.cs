@@ -32,8 +32,8 @@ public class GCControl : MonoBehaviour
 
     private void OnDestroy()
     {
-        // The automatic mode is restored only when this object had halted collection.
-        if (haltSceneGC)
+        // The automatic mode is restored whenever collection is not already enabled.
+        if (GarbageCollector.GCMode != GarbageCollector.Mode.Enabled)
             GarbageCollector.GCMode = GarbageCollector.Mode.Enabled;
     }
 }
