@@ -583,6 +583,10 @@ public class GameMenu: MonoBehaviour
 		quitPromptMenu.SetActive(value: false);
 		controlsMenu.SetActive(value: false);
 		hintssMenu.SetActive(value: false);
+		creditsMenu.SetActive(value: false);
+		levelSelectMenu.SetActive(value: false);
+		handMenu.SetActive(value: false);
+		exitPromptMenu.SetActive(value: false);
 		restartStageDisplay.SetActive(value: false);
 		levelCompleteOverlay.SetActive(value: false);
 		levelCompleteTally.SetActive(value: false);

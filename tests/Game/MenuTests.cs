@@ -46,9 +46,9 @@ public class MenuTests : MenuScene
         Player.GrenadeCount = 0;
         stage.Activate();
         Run(0.5f);
-        try
+        // Pause: B held on the right controller and a click of the left thumbstick.
+        void PressPause()
         {
-            // Pause: B held on the right controller and a click of the left thumbstick.
             OVRInput.Set(OVRInput.Button.Two, OVRInput.Controller.RTouch, true);
             Run(0.05f);
             OVRInput.Set(OVRInput.Button.PrimaryThumbstick, OVRInput.Controller.LTouch, true);
@@ -56,6 +56,10 @@ public class MenuTests : MenuScene
             OVRInput.Set(OVRInput.Button.Two, OVRInput.Controller.RTouch, false);
             OVRInput.Set(OVRInput.Button.PrimaryThumbstick, OVRInput.Controller.LTouch, false);
             Run(1f);
+        }
+        try
+        {
+            PressPause();
             Assert.Equal(0f, Time.timeScale);
             menu.MenuOpenComplete();
             Run(0.1f);
@@ -77,6 +81,14 @@ public class MenuTests : MenuScene
             Assert.False(menu.canvas.activeSelf);
             Assert.False(Hand.menuOpen);
             Assert.Equal(1f, Time.timeScale);
+
+            // A page opened from the pause menu closes with it.
+            PressPause();
+            menu.MenuOpenComplete();
+            Run(0.1f);
+            menu.OpenCredits();
+            PressPause();
+            Assert.False(menu.creditsMenu.activeSelf);
         }
         finally
         {
