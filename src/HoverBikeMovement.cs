@@ -367,7 +367,7 @@ public class HoverBikeMovement : EnemyMovement
                                 if (xDif == 0)
                                 {
                                     // A random side is chosen only when xDif is exactly zero; any
-                                    // existing drift is left to carry the bike clear.
+                                    // existing drift picks the side to clear to.
                                     if (Random.Range(-1f, 1f) < 0)
                                     {
                                         xDif = Mathf.Lerp(xDif, -1f, Time.fixedDeltaTime * reactSpeed);
@@ -376,6 +376,10 @@ public class HoverBikeMovement : EnemyMovement
                                     {
                                         xDif = Mathf.Lerp(xDif, 1f, Time.fixedDeltaTime * reactSpeed);
                                     }
+                                }
+                                else
+                                {
+                                    xDif = xDif > 0 ? 1f : -1f;
                                 }
                             }
                         }
