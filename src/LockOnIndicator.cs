@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Follows the aimed target and locks on after steady aim. Timers use Time.fixedDeltaTime per
+/// Follows the aimed target and locks on after steady aim. Timers use Time.deltaTime per
 /// frame.
 /// </summary>
 public class LockOnIndicator : MonoBehaviour
@@ -65,7 +65,7 @@ public class LockOnIndicator : MonoBehaviour
                     {
                         // Once locked, looking away is judged against lockDuration rather than
                         // lockLossTolerance.
-                        awayFromlockTime += Time.fixedDeltaTime;
+                        awayFromlockTime += Time.deltaTime;
                         if (awayFromlockTime >= lockDuration)
                         {
                             EndLockOn();
@@ -74,7 +74,7 @@ public class LockOnIndicator : MonoBehaviour
                 }
                 else
                 {
-                    awayFromlockTime += Time.fixedDeltaTime;
+                    awayFromlockTime += Time.deltaTime;
                     if (awayFromlockTime >= lockDuration)
                     {
                         EndLockOn();
@@ -83,7 +83,7 @@ public class LockOnIndicator : MonoBehaviour
             }
             else
             {
-                awayFromlockTime += Time.fixedDeltaTime;
+                awayFromlockTime += Time.deltaTime;
                 if (awayFromlockTime >= lockDuration)
                 {
                     EndLockOn();
@@ -101,7 +101,7 @@ public class LockOnIndicator : MonoBehaviour
                     hitMeMethodName += hitMeTarget.GetInstanceID().ToString();
                     if (hitMeMethodName == lockingOnEventName)
                     {
-                        lockingTime += Time.fixedDeltaTime;
+                        lockingTime += Time.deltaTime;
                         awayFromlockTime = 0.0f;
                         if (lockingTime >= timeToLock)
                         {
@@ -112,14 +112,14 @@ public class LockOnIndicator : MonoBehaviour
                     {
                         awayFromlockTime = 0.0f;
                         // Starts at one step so the first frame counts toward timeToLock.
-                        lockingTime = Time.fixedDeltaTime;
+                        lockingTime = Time.deltaTime;
                         lockOnTarget = AimedAt.gameObject.transform;
                         lockingOnEventName = hitMeMethodName;
                         anim.SetBool("IsLocking", true);
                     }
                     else
                     {
-                        awayFromlockTime += Time.fixedDeltaTime;
+                        awayFromlockTime += Time.deltaTime;
                         if (awayFromlockTime >= lockLossTolerance)
                         {
                             EndLockOn();
@@ -128,7 +128,7 @@ public class LockOnIndicator : MonoBehaviour
                 }
                 else
                 {
-                    awayFromlockTime += Time.fixedDeltaTime;
+                    awayFromlockTime += Time.deltaTime;
                     if (awayFromlockTime >= lockLossTolerance)
                     {
                         EndLockOn();
@@ -137,7 +137,7 @@ public class LockOnIndicator : MonoBehaviour
             }
             else if (lockOnTarget != null)
             {
-                awayFromlockTime += Time.fixedDeltaTime;
+                awayFromlockTime += Time.deltaTime;
                 if (awayFromlockTime >= lockLossTolerance)
                 {
                     EndLockOn();
