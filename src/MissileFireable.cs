@@ -82,9 +82,9 @@ public class MissileFireable : Fireable
     {
         foreach (Missile missile in missiles)
         {
-            // A destroyed missile left in the list would throw here, because nothing in this
-            // method skips null entries.
-            missile.gameObject.SetActive(false);
+            // A destroyed missile left in the list would throw here, so null entries are
+            // skipped.
+            if (missile != null) missile.gameObject.SetActive(false);
         }
     }
 
@@ -92,7 +92,7 @@ public class MissileFireable : Fireable
     {
         foreach (Missile missile in missiles)
         {
-            missile.gameObject.SetActive(true);
+            if (missile != null) missile.gameObject.SetActive(true);
         }
     }
 }
