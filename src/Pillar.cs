@@ -57,7 +57,7 @@ public class Pillar : MonoBehaviour
         else
         {
             Bounds boxBounds = GetComponent<Collider>().bounds;
-            extents = boxBounds.extents;
+            extents = new Vector3(boxBounds.extents.x / transform.localScale.x, boxBounds.extents.y / transform.localScale.y, boxBounds.extents.z / transform.localScale.z);
             center = boxBounds.center - transform.localPosition;
         }
         initialized = true;
