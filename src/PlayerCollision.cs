@@ -77,6 +77,8 @@ public class PlayerCollision : MonoBehaviour
 
     private Collider[] hits = new Collider[6];
 
+    private int hitCount;
+
     private EnemyMovement usedEm;
 
     private TrafficMovement usedTm;
@@ -279,7 +281,7 @@ public class PlayerCollision : MonoBehaviour
         rightOffset = transform.right * SIDE_CHECK_DISTANCE;
         // All queries share the hits buffer, so each Check call reads only the results of the
         // query just before it; entries beyond the count can be left over from earlier queries.
-        if (Physics.OverlapCapsuleNonAlloc(point1, point2, cylinderRadius, hits, collisionLayerCheck, QueryTriggerInteraction.Ignore) > 0)
+        if ((hitCount = Physics.OverlapCapsuleNonAlloc(point1, point2, cylinderRadius, hits, collisionLayerCheck, QueryTriggerInteraction.Ignore)) > 0)
         {
             CheckCollisions();
             CheckForBlocker(BlockerSideCheck.center);
@@ -290,13 +292,13 @@ public class PlayerCollision : MonoBehaviour
             // persists.
             Player.Mover.CenterBlock = false;
         }
-        if (Physics.OverlapSphereNonAlloc(Player.Head.position, HEAD_RADIUS, hits, collisionLayerCheck, QueryTriggerInteraction.Ignore) > 0)
+        if ((hitCount = Physics.OverlapSphereNonAlloc(Player.Head.position, HEAD_RADIUS, hits, collisionLayerCheck, QueryTriggerInteraction.Ignore)) > 0)
         {
             CheckCollisions();
         }
         // The side capsules are offset one unit to each side and only feed the blocker flags; they
         // never cause damage.
-        if (Physics.OverlapCapsuleNonAlloc(point1 + rightOffset, point2 + rightOffset, cylinderRadius, hits, collisionLayerCheck, QueryTriggerInteraction.Ignore) > 0)
+        if ((hitCount = Physics.OverlapCapsuleNonAlloc(point1 + rightOffset, point2 + rightOffset, cylinderRadius, hits, collisionLayerCheck, QueryTriggerInteraction.Ignore)) > 0)
         {
             CheckForBlocker(BlockerSideCheck.right);
         }
@@ -304,7 +306,7 @@ public class PlayerCollision : MonoBehaviour
         {
             Player.Mover.RightSideBlocked = false;
         }
-        if (Physics.OverlapCapsuleNonAlloc(point1 - rightOffset, point2 - rightOffset, cylinderRadius, hits, collisionLayerCheck, QueryTriggerInteraction.Ignore) > 0)
+        if ((hitCount = Physics.OverlapCapsuleNonAlloc(point1 - rightOffset, point2 - rightOffset, cylinderRadius, hits, collisionLayerCheck, QueryTriggerInteraction.Ignore)) > 0)
         {
             CheckForBlocker(BlockerSideCheck.left);
         }
@@ -317,8 +319,9 @@ public class PlayerCollision : MonoBehaviour
     private void CheckForBlocker(BlockerSideCheck side)
     {
         bool blockerInSide = false;
-        foreach (Collider hit in hits)
+        for (int i = 0; i < hitCount; i++)
         {
+            Collider hit = hits[i];
             if (hit != null)
             {
                 if (hit.gameObject.tag.Contains("PlayerBlocker"))
@@ -355,8 +358,9 @@ public class PlayerCollision : MonoBehaviour
         hitObstacle = null;
         bool directHit = false;
         // Check if we hit anything. If we did, adjust our speed (slow down)
-        foreach (Collider hit in hits)
+        for (int i = 0; i < hitCount; i++)
         {
+            Collider hit = hits[i];
             if (hit != null)
             {
                 if (hit.attachedRigidbody != null)
