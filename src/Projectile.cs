@@ -70,7 +70,7 @@ public class Projectile : MonoBehaviour
                 {
                     // A higher priority Hitable wins; the first Hitable replaces any non-Hitable
                     // collision because that sets priority 0 only.
-                    if (bestCollision == null || hitable.priority > bestPriority)
+                    if (bestCollisionScript == null || hitable.priority > bestPriority)
                     {
                         bestCollision = coll;
                         bestPriority = hitable.priority;
