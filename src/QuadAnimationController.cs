@@ -134,6 +134,8 @@ public class QuadAnimationController : MonoBehaviour {
 
     private float stumblingUntil;
     private float targetLean;
+    private float lookH;
+    private float lookV;
 
     private void Awake() {
         if (!initialized) {
@@ -179,8 +181,8 @@ public class QuadAnimationController : MonoBehaviour {
         float H = Vector3.Dot(lookDirection, face.right);
         float V = Vector3.Dot(lookDirection, face.up);
 
-        float currentH          = quadAnim.GetFloat("LookRight");
-        float currentV          = quadAnim.GetFloat("LookUp");
+        float currentH          = lookH;
+        float currentV          = lookV;
         if (CurrentMoveMode == QuadMoveMode.Sniper && sniper.SightBlocked) {
             sightBrokenDuration += Time.deltaTime;
             if (sightBrokenDuration >= breakLOSTimeForRecenter) {
@@ -251,6 +253,8 @@ public class QuadAnimationController : MonoBehaviour {
 
         // The multiplier scales only the value written out, so the stored look values are not
         // reduced frame after frame.
+        lookH = currentH;
+        lookV = currentV;
         quadAnim.SetFloat("LookRight", currentH * multiplier);
         quadAnim.SetFloat("LookUp", currentV * multiplier);
     }
