@@ -67,9 +67,12 @@ public class Roller : EnemyBehavior
 				rollerAnim.SetTrigger("StartSpinning");
 			}
 		}
-		else if (sparks != null && sparks.isPlaying)
+		else
 		{
-			sparks.Stop();
+			if (sparks != null && sparks.isPlaying)
+			{
+				sparks.Stop();
+			}
 			if (armed)
 			{
 				// Once off the ground after arming, extra force pushes it back down.
