@@ -216,6 +216,7 @@ namespace Runner.GUI
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
