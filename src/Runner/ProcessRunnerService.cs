@@ -208,7 +208,7 @@ namespace Runner
                 {
                     if (dic.ContainsKey(argument))
                     {
-                        return (string)dic[argument];
+                        return (string)dic[argument]?.ToString();
                     }
                     else if (argument == "{parametersJsonFileName}")
                     {

@@ -72,8 +72,8 @@ namespace Tests.ScriptRunner
         public void ARunWritesTheParametersFillsThePlaceholdersStreamsOutputAndReportsTheExitCode()
         {
             WriteShellScript("Params",
-                """cat "$1"; echo; printf '%s\n' "$2" "$3" "$4"; pwd; echo oops >&2; exit 3""",
-                ""","{parametersJsonFileName}","{message}","x{message}","{parametersJson}" """,
+                """cat "$1"; echo; printf '%s\n' "$2" "$3" "$4" "$5"; pwd; echo oops >&2; exit 3""",
+                ""","{parametersJsonFileName}","{message}","x{message}","{parametersJson}","{flag}" """,
                 """
                 {"Name":"message","Type":"select","Value":"hello"},
                 {"Name":"text","Type":"textarea","Value":"a\r\nb"},
@@ -90,7 +90,7 @@ namespace Tests.ScriptRunner
             Assert.True(callback.Done.Wait(10000));
             var json = """{"message":"hello","text":"a\nb","files":["f1","f2"],"flag":true,"count":42,"folder":"C:\\x"}""";
             Assert.Equal(json, File.ReadAllText(Path.Join("temp", "parameters.json")));
-            Assert.Equal([json, "hello", "x{message}", json, scriptsDirectory], callback.Lines.Where(l => l != "oops"));
+            Assert.Equal([json, "hello", "x{message}", json, "True", scriptsDirectory], callback.Lines.Where(l => l != "oops"));
             Assert.Contains("oops", callback.Lines);
             Assert.Equal(3, callback.ExitCode);
             Assert.Equal(RunnerState.Finished, service.Runner.State);
