@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 [RequireComponent(typeof(Animator))]
@@ -23,8 +24,8 @@ public class SetAnimatorParams : MonoBehaviour
 
         float val = 0;
 
-        // A value that fails to parse is dropped silently; parsing follows the current culture.
-        if (!float.TryParse(split[1], out val))
+        // A value that fails to parse is dropped silently; parsing uses the invariant culture.
+        if (!float.TryParse(split[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val))
         {
             return;
         }
