@@ -55,6 +55,7 @@ public class SniperFireable : Fireable
 		// Sight is blocked when the first thing the ray reaches from the fire point to the camera
 		// rig is on a layer outside aimLayerMask.
 		hitCount = Physics.RaycastNonAlloc(firePoint.position, sightRay, hits, MAX_RANGE, hitLayerMask, QueryTriggerInteraction.Ignore);
+		SortHits();
 		if (hitCount > 0)
         {
 			// OR-ing the layer bit into the mask leaves it unchanged only when that layer is
@@ -85,6 +86,7 @@ public class SniperFireable : Fireable
 			// the laser short at that point; otherwise the laser stops at the first hit or at
 			// MAX_RANGE.
 			hitCount = Physics.RaycastNonAlloc(firePoint.position, firePoint.forward, hits, MAX_RANGE, hitLayerMask, QueryTriggerInteraction.Ignore);
+			SortHits();
 			if (hitCount > 0)
 			{
 				lineLength = hits[0].distance;
@@ -101,6 +103,22 @@ public class SniperFireable : Fireable
 				}
 			}				
 			lineRenderer.ShowLine(firePoint.position, firePoint.position + firePoint.forward * lineLength, lineRenderer.duration, TargetingGradient());
+		}
+	}
+
+	// Orders the first hitCount entries of hits by distance, nearest first.
+	private void SortHits()
+	{
+		for (int i = 1; i < hitCount; i++)
+		{
+			RaycastHit key = hits[i];
+			int j = i - 1;
+			while (j >= 0 && hits[j].distance > key.distance)
+			{
+				hits[j + 1] = hits[j];
+				j--;
+			}
+			hits[j + 1] = key;
 		}
 	}
 
