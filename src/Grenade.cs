@@ -196,9 +196,8 @@ public class Grenade : Pickupable
         {
             dropped = true;
             AddTrackInfo(Actor.IsTracking());
+            Actor.handAnimator.SetBool("Grenade", false);
         }
-        // This runs after the null check, so Actor must be set whenever deactivation happens.
-        Actor.handAnimator.SetBool("Grenade", false);
     }
 
     private void OnCollisionEnter(Collision collision)
