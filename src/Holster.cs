@@ -96,9 +96,7 @@ public class Holster : MonoBehaviour
             }
             else if (heldWeapon.transform.parent == playerMoveArea)
             {
-                // This uses the fixed step although it runs in Update, so the MAX_FREE_TIME cutoff
-                // tracks frames rather than real seconds.
-                timeFree += Time.fixedDeltaTime;
+                timeFree += Time.deltaTime;
                 Vector3 directionToPlayer = transform.position - heldWeapon.transform.position;
                 // The pull ends either on arrival or after MAX_FREE_TIME, so a blocked weapon
                 // still returns.
