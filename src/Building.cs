@@ -83,7 +83,7 @@ public class Building : MonoBehaviour
         else
         {
             Bounds boxBounds = GetComponent<Collider>().bounds;
-            extents = boxBounds.extents;
+            extents = new Vector3(boxBounds.extents.x / transform.localScale.x, boxBounds.extents.y / transform.localScale.y, boxBounds.extents.z / transform.localScale.z);
             // Without a BoxCollider the world bounds are used, so the center is stored relative to
             // the local position to match the box case.
             center = boxBounds.center - transform.localPosition;
