@@ -12,7 +12,7 @@ public class OptionsTests : MenuScene
         options.heightRange = options.musicVolumeRange = options.vignetteOpacityRange = new Vector2(0f, 1f);
         options.leanRange = new Vector2(0f, 2f);
         options.sfxVolumeRange = new Vector2(-40f, 0f);
-        options.highestLanguageId = 1;
+        options.highestLanguageId = (int)LanguageId.Japanese;
         return options;
     }
 
@@ -42,7 +42,7 @@ public class OptionsTests : MenuScene
         Assert.Equal("JP", options.languageDisplayCode.text);
         var saved = EncryptedXmlSerializer.Load<SaveData>(Path.Combine(Application.persistentDataPath, "Runner"));
         Assert.Equal(0.3f, saved.heightOffset, 4);
-        Assert.Equal((true, 0.5f, 1), (saved.easyMode, saved.difficultyModifier, saved.language));
+        Assert.Equal((true, 0.5f, (int)LanguageId.Japanese), (saved.easyMode, saved.difficultyModifier, saved.language));
     }
 
     [Fact]

@@ -12,7 +12,7 @@ public class SaveDataTests : GameTest
         DataManager.SetCheckpoint(1500, StageCheckpoint.Pitch);
         var save = DataManager.saveData;
         Assert.Equal((StageCheckpoint.Pitch, 1500, true, true), (DataManager.SavedCheckpoint, save.checkpointScore, save.continueGodMode, save.continueHadDied));
-        Assert.Equal(new[] { (int)PowerUpType.MLaser, 12, 12, 12 }, new[] { save.checkpointGunPower1, save.checkpointGunPower2, save.checkpointGunPower3, save.checkpointGunPower4 });
+        Assert.Equal(new[] { (int)PowerUpType.MLaser, (int)PowerUpType.BaseFiring, (int)PowerUpType.BaseFiring, (int)PowerUpType.BaseFiring }, new[] { save.checkpointGunPower1, save.checkpointGunPower2, save.checkpointGunPower3, save.checkpointGunPower4 });
 
         // Reaching the end clears the checkpoint, so the title offers no continue.
         DataManager.SetCheckpoint(9000, StageCheckpoint.StageNone);
