@@ -108,13 +108,13 @@ namespace Steamworks
             var ranked = boards[(int)hSteamLeaderboard.m_SteamLeaderboard - 1].OrderByDescending(e => e.score)
                 .Select((e, i) => new LeaderboardEntry_t { m_steamIDUser = e.user, m_nGlobalRank = i + 1, m_nScore = e.score }).ToList();
             int count = nRangeEnd - nRangeStart + 1;
-            int user = ranked.FindIndex(e => e.m_steamIDUser == SteamAPI.user);
+            int userIndex = ranked.FindIndex(e => e.m_steamIDUser == SteamAPI.user);
             IEnumerable<LeaderboardEntry_t> entries = eLeaderboardDataRequest switch
             {
                 ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobal => ranked.Skip(nRangeStart - 1).Take(count),
-                ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobalAroundUser when user >= 0 =>
-                    ranked.Skip(Math.Max(0, Math.Min(user + nRangeStart, ranked.Count - count))).Take(count),
-                ELeaderboardDataRequest.k_ELeaderboardDataRequestFriends => ranked.Skip(user).Take(user < 0 ? 0 : 1),
+                ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobalAroundUser when userIndex >= 0 =>
+                    ranked.Skip(Math.Max(0, Math.Min(userIndex + nRangeStart, ranked.Count - count))).Take(count),
+                ELeaderboardDataRequest.k_ELeaderboardDataRequestFriends => ranked.Skip(userIndex).Take(userIndex < 0 ? 0 : 1),
                 _ => ranked.Take(0)
             };
             downloads.Add(entries.ToArray());

@@ -8,12 +8,12 @@ using UnityEngine;
 public static class EnemyScene
 {
     /// <summary>The root of a new prefab with a body child holding the given movement and behaviour.</summary>
-    public static GameObject Enemy(Stage stage, string name, System.Type partManager, System.Type behavior, params System.Type[] body)
+    public static GameObject Enemy(Stage stage, string name, System.Type partManager, System.Type behavior, params System.Type[] bodyScripts)
     {
         var root = stage.Prefab(name, typeof(Follower), partManager);
         var bodyObject = stage.Obj("Body", root, "Enemy");
         bodyObject.AddComponent<Rigidbody>().useGravity = false;
-        foreach (var type in body) Stage.Fill(bodyObject.AddComponent(type));
+        foreach (var type in bodyScripts) Stage.Fill(bodyObject.AddComponent(type));
         var enemy = (EnemyBehavior)bodyObject.AddComponent(behavior);
         Stage.Fill(enemy);
         UnityEventTools.AddObjectPersistentListener(enemy.onDestroyed, root.GetComponent<EnemyPartManager>().AwardPoints, bodyObject.transform);
