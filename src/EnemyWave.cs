@@ -88,7 +88,7 @@ public class EnemyGroup
     private List<GameObject> groupEnemies = new List<GameObject>();
     private List<GameObject> activeEnemies = new List<GameObject>();
 
-    private TimedObjectDestructor tod;
+    private TimedObjectDestructor destructor;
 
     [HideInInspector]
     public WaveState groupState;
@@ -115,10 +115,10 @@ public class EnemyGroup
                 {
                     if (enemy != null && enemy.activeSelf)
                     {
-                        tod = enemy.GetComponent<TimedObjectDestructor>();
+                        destructor = enemy.GetComponent<TimedObjectDestructor>();
                         // Enemies whose active destructor marks them as inactive enemies do not
                         // hold up the group.
-                        if (tod == null || !(tod.isActiveAndEnabled && tod.flagAsInactiveEnemy))
+                        if (destructor == null || !(destructor.isActiveAndEnabled && destructor.flagAsInactiveEnemy))
                         {
                             bEnemiesActive = true;
                             break;

@@ -108,18 +108,18 @@ public class FlyerFireControl : MonoBehaviour
 		var proj = Instantiate(basicProjectile, basicFirePoint.position, basicFirePoint.rotation).GetComponent<Rigidbody>();
 		// Adds the drone's movement scaled by projectile mass, so the impulse carries the drone's
 		// motion into the shot.
-		var totalv = (basicFirePoint.forward * basicProjectileForce) + droneMovement.MovementForce * proj.mass;
-		proj.AddForce(totalv, ForceMode.Impulse);
+		var impulse = (basicFirePoint.forward * basicProjectileForce) + droneMovement.MovementForce * proj.mass;
+		proj.AddForce(impulse, ForceMode.Impulse);
 	}
 
     public void FireFireable(string fireableName)
     {
-		var description = droneMovement.MovementForce;
+		var movementForce = droneMovement.MovementForce;
 		foreach (var fireable in controlledFireables)
         {
             if (fireable.fireableName == fireableName && fireable.gameObject.activeInHierarchy)
             {
-                fireable.Fire(source, description);
+                fireable.Fire(source, movementForce);
             }
         }
     }

@@ -178,9 +178,9 @@ public class Grenade : Pickupable
         if (attached) { vel = posChange / Time.deltaTime; } 
         else if (rb != null) { vel = rb.velocity; }
 
-        GameObject trans = Instantiate(explosionPrefab, transform.position, transform.rotation).gameObject;
-        trans.GetComponent<Rigidbody>().velocity = vel;
-        trans.GetComponent<BursterExplosion>().Explode(explosionDamage);
+        GameObject explosion = Instantiate(explosionPrefab, transform.position, transform.rotation).gameObject;
+        explosion.GetComponent<Rigidbody>().velocity = vel;
+        explosion.GetComponent<BursterExplosion>().Explode(explosionDamage);
         Destroy(gameObject);
     }
 

@@ -641,11 +641,11 @@ public abstract class Hand : MonoBehaviour
                 else if (possibleItem != ClosestTouched)
                 {
                     // calculate proper distance for sphere radius
-                    Vector3 worldCenter = sphereCol.center;
-                    Vector3 localDisplacement = transform.forward * worldCenter.z +
-                        transform.up * worldCenter.y +
-                        transform.right * worldCenter.x;
-                    Vector3 worldFocus = transform.position + localDisplacement;
+                    Vector3 localCenter = sphereCol.center;
+                    Vector3 worldOffset = transform.forward * localCenter.z +
+                        transform.up * localCenter.y +
+                        transform.right * localCenter.x;
+                    Vector3 worldFocus = transform.position + worldOffset;
                     
                     float sqTouching = (ClosestTouched.transform.position - worldFocus).sqrMagnitude;
                     float sqNew = (possibleItem.transform.position - worldFocus).sqrMagnitude;

@@ -732,9 +732,9 @@ using PathCreation.Examples;
         /// </summary>
         void MakeChunkHitable(RoadMeshChunk chunk) {
             if (!chunk.meshObject.GetComponent<Hitable>()) {
-                Hitable collider =  GetComponent<Hitable>();
+                Hitable hitable =  GetComponent<Hitable>();
                 HitParticleDisplay particles = GetComponent<HitParticleDisplay>();
-                ComponentUtil.CopyComponent(collider, chunk.meshObject);
+                ComponentUtil.CopyComponent(hitable, chunk.meshObject);
                 ComponentUtil.CopyComponent(particles, chunk.meshObject);
             }
         }

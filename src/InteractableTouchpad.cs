@@ -24,9 +24,9 @@ public class InteractableTouchpad : MonoBehaviour
 
 	private void Awake()
 	{
-		BoxCollider component = GetComponent<BoxCollider>();
+		BoxCollider boxCollider = GetComponent<BoxCollider>();
 		// Half extents are read once from the collider, so later size changes are not picked up.
-		halfs = new Vector3(component.size.x / 2f, component.size.y / 2f, component.size.z / 2f);
+		halfs = new Vector3(boxCollider.size.x / 2f, boxCollider.size.y / 2f, boxCollider.size.z / 2f);
 	}
 
 	private void Update()
@@ -74,12 +74,12 @@ public class InteractableTouchpad : MonoBehaviour
 	/// </summary>
 	private Vector2 NormalizedPressPoint(Vector3 contactPoint)
 	{
-		float num = base.transform.position.x - halfs.x;
-		float num2 = base.transform.position.x + halfs.x;
-		float num3 = base.transform.position.z - halfs.z;
-		float num4 = base.transform.position.z + halfs.z;
-		float x = (contactPoint.x - num) / (num2 - num);
-		float y = (contactPoint.z - num3) / (num4 - num3);
+		float minX = base.transform.position.x - halfs.x;
+		float maxX = base.transform.position.x + halfs.x;
+		float minZ = base.transform.position.z - halfs.z;
+		float maxZ = base.transform.position.z + halfs.z;
+		float x = (contactPoint.x - minX) / (maxX - minX);
+		float y = (contactPoint.z - minZ) / (maxZ - minZ);
 		return new Vector2(x, y);
 	}
 }

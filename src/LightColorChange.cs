@@ -14,14 +14,14 @@ public class LightColorChange : MonoBehaviour
     // Update is called once per frame
     void Update ()
     {
-        float x, y, z;
-        Color.RGBToHSV(light.color, out x, out y, out z);
+        float hue, saturation, value;
+        Color.RGBToHSV(light.color, out hue, out saturation, out value);
         
         // Hue moves forward by rainbowColorSpeed per second and wraps at 1; saturation and value
         // stay the same.
-        x = Time.deltaTime * rainbowColorSpeed + x;
-        x = x % 1.0f;
+        hue = Time.deltaTime * rainbowColorSpeed + hue;
+        hue = hue % 1.0f;
 
-        light.color = Color.HSVToRGB(x, y, z);
+        light.color = Color.HSVToRGB(hue, saturation, value);
 	}
 }

@@ -355,8 +355,8 @@ public class MainGun : MonoBehaviour
 		Transform shootPoint = fromTwin ? twinFirePoint : firePoint;
 		// Builds the firing direction from the rail's up vector and the fire point's right axis,
 		// so shots follow the track rather than the muzzle's tilt.
-		Vector3 up = Vector3.Cross(Player.Follower.transform.up, -shootPoint.right);
-		Transform instance = Instantiate(projectile, shootPoint.position, Quaternion.LookRotation(up));
+		Vector3 fireDirection = Vector3.Cross(Player.Follower.transform.up, -shootPoint.right);
+		Transform instance = Instantiate(projectile, shootPoint.position, Quaternion.LookRotation(fireDirection));
 		Rigidbody rb = instance.GetComponent<Rigidbody>();
 		// Adds mass times rail speed to the impulse so the projectile also carries the bike's
 		// forward speed and does not fall behind it.
@@ -375,20 +375,20 @@ public class MainGun : MonoBehaviour
 			source.PlayOneShot(spreadShotClip);
 
 		Transform shootPoint = fromTwin ? twinFirePoint : firePoint;
-		Vector3 up = Vector3.Cross(Player.Follower.transform.up, -shootPoint.right);
+		Vector3 fireDirection = Vector3.Cross(Player.Follower.transform.up, -shootPoint.right);
 		// Each bullet spread by an angle on its axis, hopefully they all firework out a bit
 		for (int i = 0; i < spreadPelletCount; i++)
 		{
-			float spell = 0;
+			float pelletAngle = 0;
 			if (i > 0)
 			{
 				// Figure out firework position manually
-				spell = spreadAngle * Mathf.Ceil(i / 2f) * (i % 2 == 0 ? 1 : -1);
+				pelletAngle = spreadAngle * Mathf.Ceil(i / 2f) * (i % 2 == 0 ? 1 : -1);
 				// Mirrors the fan on the twin barrel so the two spreads are symmetric.
-				spell = fromTwin ? -spell : spell;
+				pelletAngle = fromTwin ? -pelletAngle : pelletAngle;
 			}
-			Transform instance = Instantiate(projectile, shootPoint.position, Quaternion.LookRotation(up));
-			instance.RotateAround(instance.position, instance.up, spell);
+			Transform instance = Instantiate(projectile, shootPoint.position, Quaternion.LookRotation(fireDirection));
+			instance.RotateAround(instance.position, instance.up, pelletAngle);
 			Rigidbody rb = instance.GetComponent<Rigidbody>();
 			Vector3 velocity = instance.forward * (spreadProjectileForce + (rb.mass * Player.Follower.speed));
 			rb.AddForce(velocity, ForceMode.Impulse);
@@ -406,18 +406,18 @@ public class MainGun : MonoBehaviour
 			source.PlayOneShot(bursterShotClip);
 
 		Transform shootPoint = fromTwin ? twinFirePoint : firePoint;
-		Vector3 up = Vector3.Cross(Player.Follower.transform.up, -shootPoint.right);
+		Vector3 fireDirection = Vector3.Cross(Player.Follower.transform.up, -shootPoint.right);
 		for (int count = gunType == MainGunType.Cluster || gunType == MainGunType.TwinCluster ? clusterPelletCount : 1, i = 0; i < count; i++)
 		{
-			float spell = 0;
+			float pelletAngle = 0;
 			if (i > 0)
 			{
 				// Figure out firework position manually
-				spell = clusterSpreadAngle * Mathf.Ceil(i / 2f) * (i % 2 == 0 ? 1 : -1);
-				spell = fromTwin ? -spell : spell;
+				pelletAngle = clusterSpreadAngle * Mathf.Ceil(i / 2f) * (i % 2 == 0 ? 1 : -1);
+				pelletAngle = fromTwin ? -pelletAngle : pelletAngle;
 			}
-			Transform instance = Instantiate(bursterProjectile, shootPoint.position, Quaternion.LookRotation(up));
-			instance.RotateAround(instance.position, instance.up, spell);
+			Transform instance = Instantiate(bursterProjectile, shootPoint.position, Quaternion.LookRotation(fireDirection));
+			instance.RotateAround(instance.position, instance.up, pelletAngle);
 			Rigidbody rb = instance.GetComponent<Rigidbody>();
 			Vector3 velocity = instance.forward * (bursterProjectileForce + (rb.mass * Player.Follower.speed));
 			rb.AddForce(velocity, ForceMode.Impulse);
@@ -433,7 +433,7 @@ public class MainGun : MonoBehaviour
 		// arrives in that time.
 		beamOffAt = Time.time + (Time.deltaTime * 2);
 		Transform shootPoint = fromTwin ? twinFirePoint : firePoint;
-		Vector3 up = Vector3.Cross(Player.Follower.transform.up, -shootPoint.right);
+		Vector3 fireDirection = Vector3.Cross(Player.Follower.transform.up, -shootPoint.right);
 
 		if (fromTwin)
 		{
@@ -444,7 +444,7 @@ public class MainGun : MonoBehaviour
 				twinBeamObject.SetActive(true);
 				twinSource.PlayOneShot(startBeamFireClip);
 			}
-			twinBeamObject.transform.rotation = Quaternion.LookRotation(up);
+			twinBeamObject.transform.rotation = Quaternion.LookRotation(fireDirection);
 		}
 		else
 		{
@@ -453,7 +453,7 @@ public class MainGun : MonoBehaviour
 				beamObject.SetActive(true);
 				source.PlayOneShot(startBeamFireClip);
 			}
-			beamObject.transform.rotation = Quaternion.LookRotation(up);
+			beamObject.transform.rotation = Quaternion.LookRotation(fireDirection);
 		}
 	}
 
@@ -468,8 +468,8 @@ public class MainGun : MonoBehaviour
 			source.PlayOneShot(arcFireClip);
 
 		Transform shootPoint = fromTwin ? twinFirePoint : firePoint;
-		Vector3 up = Vector3.Cross(Player.Follower.transform.up, -shootPoint.right);
-		Transform instance = Instantiate(arcBeamProjectile, shootPoint.position, Quaternion.LookRotation(up));
+		Vector3 fireDirection = Vector3.Cross(Player.Follower.transform.up, -shootPoint.right);
+		Transform instance = Instantiate(arcBeamProjectile, shootPoint.position, Quaternion.LookRotation(fireDirection));
 		Rigidbody rb = instance.GetComponent<Rigidbody>();
 		Vector3 velocity = instance.forward * (arcBeamForce + (rb.mass * Player.Follower.speed));
 		rb.AddForce(velocity, ForceMode.Impulse);
@@ -494,8 +494,8 @@ public class MainGun : MonoBehaviour
 		}
 
 		Transform shootPoint = fromTwin ? twinFirePoint : firePoint;
-		Vector3 up = Vector3.Cross(Player.Follower.transform.up, -shootPoint.right);
-		Transform instance = Instantiate(machineGunProjectile, shootPoint.position, Quaternion.LookRotation(up));
+		Vector3 fireDirection = Vector3.Cross(Player.Follower.transform.up, -shootPoint.right);
+		Transform instance = Instantiate(machineGunProjectile, shootPoint.position, Quaternion.LookRotation(fireDirection));
 		Rigidbody rb = instance.GetComponent<Rigidbody>();
 		Vector3 velocity = instance.forward * (machineGunForce + (rb.mass * Player.Follower.speed));
 		rb.AddForce(velocity, ForceMode.Impulse);
@@ -518,8 +518,8 @@ public class MainGun : MonoBehaviour
 		}
 
 		Transform shootPoint = fromTwin ? twinFirePoint : firePoint;
-		Vector3 up = Vector3.Cross(Player.Follower.transform.up, -shootPoint.right);
-		Transform instance = Instantiate(blasterProjectile, shootPoint.position, Quaternion.LookRotation(up));
+		Vector3 fireDirection = Vector3.Cross(Player.Follower.transform.up, -shootPoint.right);
+		Transform instance = Instantiate(blasterProjectile, shootPoint.position, Quaternion.LookRotation(fireDirection));
 		Rigidbody rb = instance.GetComponent<Rigidbody>();
 		Vector3 velocity = instance.forward * (blasterForce + (rb.mass * Player.Follower.speed));
 		rb.AddForce(velocity, ForceMode.Impulse);
@@ -542,8 +542,8 @@ public class MainGun : MonoBehaviour
 		}
 
 		Transform shootPoint = fromTwin ? twinFirePoint : firePoint;
-		Vector3 up = Vector3.Cross(Player.Follower.transform.up, -shootPoint.right);
-		Transform instance = Instantiate(thumperProjectile, shootPoint.position, Quaternion.LookRotation(up));
+		Vector3 fireDirection = Vector3.Cross(Player.Follower.transform.up, -shootPoint.right);
+		Transform instance = Instantiate(thumperProjectile, shootPoint.position, Quaternion.LookRotation(fireDirection));
 		Rigidbody rb = instance.GetComponent<Rigidbody>();
 		Vector3 velocity = instance.forward * (thumperForce + (rb.mass * Player.Follower.speed));
 		rb.AddForce(velocity, ForceMode.Impulse);

@@ -225,10 +225,10 @@ public class ManticoreAnimationController : MonoBehaviour
 
     public void FinalExplosion()
     {
-        Vector3 exlposionPosition = fireControl.transform.position;
+        Vector3 explosionPosition = fireControl.transform.position;
         destructor.enabled = true;
-        Instantiate(deathExplosion, exlposionPosition, Quaternion.identity);
-        Instantiate(deathSmoke, exlposionPosition, Quaternion.identity);
+        Instantiate(deathExplosion, explosionPosition, Quaternion.identity);
+        Instantiate(deathSmoke, explosionPosition, Quaternion.identity);
     }
 
     float GetSpeedTarget()

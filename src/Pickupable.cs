@@ -71,7 +71,7 @@ public abstract class Pickupable : Interactable {
 
 	protected void Release() {
 		Vector3 posVel = Vector3.zero;
-		Vector3 olaPos = Vector3.zero;
+		Vector3 avgPos = Vector3.zero;
 		float avgTime = 0f;
 
 		// determine total decay weight
@@ -82,7 +82,7 @@ public abstract class Pickupable : Interactable {
 			float weight = Mathf.Pow(trackFrameDecay, Mathf.Abs(i - trackFrames / 2));
 			if (trackInfo[i].tracked == true) {
 				posVel += trackInfo[i].velocity / weight;
-				olaPos += trackInfo[i].position / weight;
+				avgPos += trackInfo[i].position / weight;
 				avgTime += trackInfo[i].time / weight;
 			}
 			totalWeight += 1 / weight;
@@ -90,7 +90,7 @@ public abstract class Pickupable : Interactable {
 		// Speed is rescaled by trackFrames/2 over the weight total and capped at 150.
 		float scaledMag = Mathf.Clamp(posVel.magnitude * (trackFrames / 2) / totalWeight, 0f, 150f);
 
-		olaPos /= totalWeight;
+		avgPos /= totalWeight;
 		avgTime /= totalWeight;
 
 		if (rb == null) {

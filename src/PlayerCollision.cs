@@ -452,7 +452,7 @@ public class PlayerCollision : MonoBehaviour
         Vector3 hitDirection = (tm.gameObject.transform.position - transform.position).normalized;
         float forwardDot = Vector3.Dot(transform.forward, hitDirection);
         float rightDot = Vector3.Dot(transform.right, hitDirection);
-        float damageType = 0f;
+        float damage = 0f;
 
         // Above the tolerance the vehicle is ahead: it is pushed forward by the speed difference
         // times collisionBump, for example (50-40)*2 adds 20.
@@ -462,19 +462,19 @@ public class PlayerCollision : MonoBehaviour
             CalculateRecentering(rightDot, 2);
             tm.CurrentSpeed += powerDifferential;
             tm.vehicleAnim.SetTrigger("Shunt");
-            damageType = headOnCollisionDamage;
+            damage = headOnCollisionDamage;
             directHit = true;
         }
         else if (forwardDot < -forwardCollisionTolerance)
         {
             CalculateRecentering(rightDot, 2);
             tm.vehicleAnim.SetTrigger("ShuntFront");
-            damageType = headOnCollisionDamage;
+            damage = headOnCollisionDamage;
             directHit = true;
         }
         else
         {
-            damageType = sideCollisionDamage;
+            damage = sideCollisionDamage;
             // A side hit makes the vehicle swerve away from the player; the direction flips
             // depending on whether it is ahead or behind.
             if (forwardDot > 0f)
@@ -505,7 +505,7 @@ public class PlayerCollision : MonoBehaviour
         {
             nextCollisionDamageAt = Time.time + minDamageInterval;
 
-            DamagingHit(damageType, hitDirection, true);
+            DamagingHit(damage, hitDirection, true);
 
             RaycastHit hit;
             // Looks up to three capsule heights away for a contact point; without a hit it falls

@@ -89,7 +89,7 @@ public class PlayerSword : MonoBehaviour
     float damagePerTick;
     float nextDamageTick;
 
-    float swingDist;
+    float swingSpeed;
 
     Transform usedSlashPrefab;
 
@@ -141,7 +141,7 @@ public class PlayerSword : MonoBehaviour
         // of Update.
         swingDir = sweetSpot.position - Player.Bike.transform.position - prevSweetSpotLocation;
         // Speed in units per second, e.g. a 0.1 move over a 0.01 s frame gives 10.
-        swingDist = swingDir.magnitude / Time.deltaTime; //speed
+        swingSpeed = swingDir.magnitude / Time.deltaTime; //speed
 
         CalculateBladeSmear();
 
@@ -237,7 +237,7 @@ public class PlayerSword : MonoBehaviour
         {
             Vector3 swordPosRelative = sweetSpot.position - Player.Bike.transform.position;
 
-            if (swingDist >= arcSwingSpeed)
+            if (swingSpeed >= arcSwingSpeed)
             {
                 // Vector3.zero stands for "no arc in progress", so a swing that starts exactly at
                 // the bike origin is not recorded.
@@ -356,10 +356,10 @@ public class PlayerSword : MonoBehaviour
     {
         // This also drives the animator speed and picks usedSlashPrefab, so it must run before
         // HitData is built.
-        sidearm.SidearmAnim.SetFloat("SwingSpeed", swingDist);
+        sidearm.SidearmAnim.SetFloat("SwingSpeed", swingSpeed);
 
         float dps = minDamageperSecond;
-        if (swingDist >= maxDamageperSecondSpeed)
+        if (swingSpeed >= maxDamageperSecondSpeed)
         {
             dps = maxDamageperSecond;
         }
@@ -368,15 +368,15 @@ public class PlayerSword : MonoBehaviour
             // Damage rises along a curve, e.g. speed 5 with max speed 10 and ramp 3 gives frac
             // 0.125 and dps 85 × 0.125 + 15 ≈ 25.6. At a damageInterval of 0.25 that is about 6.4
             // per tick.
-            float frac = Mathf.Pow(swingDist / maxDamageperSecondSpeed, dpsRamp);
+            float frac = Mathf.Pow(swingSpeed / maxDamageperSecondSpeed, dpsRamp);
             dps = (maxDamageperSecond - minDamageperSecond) * frac + minDamageperSecond;
         }
 
-        if (swingDist >= strongSlashThreshold)
+        if (swingSpeed >= strongSlashThreshold)
         {
             usedSlashPrefab = strongSlashPrefab;
         }
-        else if (swingDist >= weakSlashThreshold)
+        else if (swingSpeed >= weakSlashThreshold)
         {
             usedSlashPrefab = weakSlashPrefab;
         }
@@ -398,11 +398,11 @@ public class PlayerSword : MonoBehaviour
         {
             // Hysteresis keeps the trail from flickering: it starts at 2 and only stops below 0.5.
             // Length scales with speed, e.g. speed 5 gives 20 × 5 / 10 = 10.
-            effectLength = swingDist >= minSmearStartSpeed ? maxSmearLength * (swingDist) / maxDamageperSecondSpeed : 0;
+            effectLength = swingSpeed >= minSmearStartSpeed ? maxSmearLength * (swingSpeed) / maxDamageperSecondSpeed : 0;
         }
         else
         {
-            effectLength = swingDist >= minSmearStopSpeed ? maxSmearLength * (swingDist) / maxDamageperSecondSpeed : 0;
+            effectLength = swingSpeed >= minSmearStopSpeed ? maxSmearLength * (swingSpeed) / maxDamageperSecondSpeed : 0;
         }
 
         // Slower swings turn the smear further toward the swing direction, up to maxSmearLerp.

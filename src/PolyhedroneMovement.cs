@@ -250,8 +250,8 @@ public class PolyhedroneMovement : EnemyMovement {
 
     private void SetNewMoveTarget() {
         trafficLane = Random.Range(0, IncrementalRoadMesh.Lanes) + 1;
-        float lateral   = phaseNum < 3 ? Random.Range(avoidNear, avoidFar) : Random.Range(phase3AvoidNear, phase3AvoidFar);
+        float ahead   = phaseNum < 3 ? Random.Range(avoidNear, avoidFar) : Random.Range(phase3AvoidNear, phase3AvoidFar);
         float vertical  = phaseNum < 3 ? Random.Range(avoidLow, avoidHigh) : Random.Range(phase3AvoidLow, phase3AvoidHigh);
-        relativeMoveTarget = new Vector3(LaneOffset, vertical, lateral);
+        relativeMoveTarget = new Vector3(LaneOffset, vertical, ahead);
     }
 }

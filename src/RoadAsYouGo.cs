@@ -331,25 +331,25 @@ public class RoadAsYouGo : MonoBehaviour
     /// </summary>
     private bool CheckForRightSideAvoid()
     {
-        float maxDistance = 0;
-        Vector3 toOrigin = new Vector3(waypoints[waypoints.Count - 1].x, 0, waypoints[waypoints.Count - 1].z);
+        float rightSideWeight = 0;
+        Vector3 fromOrigin = new Vector3(waypoints[waypoints.Count - 1].x, 0, waypoints[waypoints.Count - 1].z);
         float sqrMag = waypoints[waypoints.Count - 1].sqrMagnitude;
-        Vector3 rightDir = Vector3.Cross(Vector3.up, toOrigin);
+        Vector3 rightDir = Vector3.Cross(Vector3.up, fromOrigin);
 
         for (int i = 0; i < waypoints.Count - 1; ++i)
         {
             // Weights by squared distance relative to the newest point, so far points count most.
-            float distance = waypoints[i].sqrMagnitude / sqrMag;
+            float weight = waypoints[i].sqrMagnitude / sqrMag;
             if (Vector3.Dot(rightDir, waypoints[i]) > 0)
             {
-                maxDistance += distance;
+                rightSideWeight += weight;
             }
             else
             {
-                maxDistance -= distance;
+                rightSideWeight -= weight;
             }
         }
 
-        return maxDistance < 0;
+        return rightSideWeight < 0;
     }
 }

@@ -52,7 +52,7 @@ public class Roller : EnemyBehavior
 
 	void FixedUpdate()
 	{
-		Vector3 aheadMove = Vector3.zero;
+		Vector3 downMove = Vector3.zero;
 
 		RaycastHit hit;
 		// Touching ground arms the roller only once it has been released.
@@ -76,7 +76,7 @@ public class Roller : EnemyBehavior
 			if (armed)
 			{
 				// Once off the ground after arming, extra force pushes it back down.
-				aheadMove = -Player.Follower.transform.up * downVelocity;
+				downMove = -Player.Follower.transform.up * downVelocity;
 			}
 		}
 
@@ -132,7 +132,7 @@ public class Roller : EnemyBehavior
 			Vector3 horizontalMove = (horizontalFlipped ? -1 : 1) * Player.Mover.transform.right * horizontalVelocity;
 			Vector3 forwardMove = Player.Mover.transform.forward * usedForwardVelocity;
 
-			Vector3 totalMove = horizontalMove + forwardMove + aheadMove;
+			Vector3 totalMove = horizontalMove + forwardMove + downMove;
 			rb.AddForce(totalMove);
 
 		}

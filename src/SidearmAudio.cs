@@ -25,7 +25,7 @@ public class SidearmAudio : MonoBehaviour {
 	/// </summary>
 	private static bool audioClipsLoaded;
 	private static Object[] basicFireSounds;
-	private static Object[] basiclSlomoFireSounds;
+	private static Object[] basicSlomoFireSounds;
 
 	private static Object[] chargedFireSounds;
 	private static Object[] unchargedFireSounds;
@@ -43,7 +43,7 @@ public class SidearmAudio : MonoBehaviour {
 			audioClipsLoaded = true;
 			// An empty folder leaves an empty array, and indexing it later throws.
 			basicFireSounds = Resources.LoadAll(BASIC_PATH, typeof(AudioClip));
-			basiclSlomoFireSounds = Resources.LoadAll(BASIC_PATH + SLOMO_PATH_TAG, typeof(AudioClip));
+			basicSlomoFireSounds = Resources.LoadAll(BASIC_PATH + SLOMO_PATH_TAG, typeof(AudioClip));
 			chargedFireSounds = Resources.LoadAll(CHARGE_CHARGED_PATH, typeof(AudioClip));
 			unchargedFireSounds = Resources.LoadAll(CHARGE_UNCHARGED_PATH, typeof(AudioClip));
 			flakFireSounds = Resources.LoadAll(FLAK_PATH, typeof(AudioClip));
@@ -59,7 +59,7 @@ public class SidearmAudio : MonoBehaviour {
 			source.clip = (AudioClip) basicFireSounds[Random.Range(0, basicFireSounds.Length)];
 			source.Play();
 		} else {
-			source.clip = (AudioClip) basiclSlomoFireSounds[Random.Range(0, basiclSlomoFireSounds.Length)];
+			source.clip = (AudioClip) basicSlomoFireSounds[Random.Range(0, basicSlomoFireSounds.Length)];
 			source.Play();
 		}
 	}

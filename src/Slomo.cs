@@ -63,7 +63,7 @@ public class Slomo : MonoBehaviour
     // Basic fields
     public static Slomo instance = null;            // script instance used by other classes without need for GetComponent
     private static float slomoEnergy = 0;           // amount of energy remaining, use to test for the player's ability to use SlowMotion
-    private static float stopSpeed = 1f;            // How frequently the time starts getting un-stopped
+    private static float stopDuration = 1f;            // How frequently the time starts getting un-stopped
     private static float prePauseTimeScale = 1f;    // Time scale prior to pausing.
     public static float ModifiedPitch { get; private set; } = 1f;   // Modification to pitch due to time scaling. Indipendent of other audio pitch modifiers and is to be multiplied.
     private static int rushKills = 0;    // kills used for a new achievement
@@ -272,10 +272,10 @@ public class Slomo : MonoBehaviour
             case SlowMotionState.Stop:
                 // Fixed Stop condition because we can't get .1% of .1 (100 seconds)
                 if (TimeScale > 0) {
-                    // stopSpeed is the seconds to go from 1 to 0; from a lower start scale it
+                    // stopDuration is the seconds to go from 1 to 0; from a lower start scale it
                     // reaches zero sooner. Nothing in this state ever raises the scale again,
                     // EndPause does.
-                    timeChangeInterval = Time.unscaledDeltaTime / stopSpeed;
+                    timeChangeInterval = Time.unscaledDeltaTime / stopDuration;
                     TimeScale -= timeChangeInterval;
                 }
 
@@ -479,7 +479,7 @@ public class Slomo : MonoBehaviour
     // Gradually stops time over the given number of seconds.
     public static void StopTime(float timeToStop)
     {
-        stopSpeed = timeToStop;
+        stopDuration = timeToStop;
         State = SlowMotionState.Stop;
     }
 

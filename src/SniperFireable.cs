@@ -161,12 +161,12 @@ public class SniperFireable : Fireable
 				}
 				else
 				{
-					Hitable temp = hits[i].collider.gameObject.GetComponent<Hitable>();
-					if (temp != null)
+					Hitable hitable = hits[i].collider.gameObject.GetComponent<Hitable>();
+					if (hitable != null)
 					{
-						if (temp.onHit != null)
+						if (hitable.onHit != null)
 						{
-							temp.onHit.Invoke(new HitData(shotDamage, hits[i].point, firePoint.position - hits[i].point, gameObject, hitParticles, hits[i].normal));
+							hitable.onHit.Invoke(new HitData(shotDamage, hits[i].point, firePoint.position - hits[i].point, gameObject, hitParticles, hits[i].normal));
 						}
 					}
 				}

@@ -182,10 +182,10 @@ public class TrafficHandler : MonoBehaviour {
     public static void RecycleVehicle(GameObject vehicle, bool destroy = false) {
         // Rush zones are detached before the vehicle goes, so they are not destroyed along with it
         // and do not come back with it when it is reused.
-        RushZone[] rzSiblings = vehicle.GetComponentsInChildren<RushZone>(true);
+        RushZone[] rushZones = vehicle.GetComponentsInChildren<RushZone>(true);
 
         // deactivate all rush zone children
-        foreach (RushZone rz in rzSiblings) {
+        foreach (RushZone rz in rushZones) {
             rz.gameObject.transform.parent = null;
             rz.gameObject.SetActive(false);
         }
@@ -312,13 +312,13 @@ public class TrafficHandler : MonoBehaviour {
         
         // The direction is chosen once and reused both for stepping off the last lane and for the
         // scan.
-        bool decIndex = Random.Range(0, 2) < 1;
+        bool incrementIndex = Random.Range(0, 2) < 1;
         // Lanes are numbered from 1 to Lanes, so the random index is shifted up by 1.
         int startIndex = Random.Range(0, IncrementalRoadMesh.Lanes) + 1;
         
         // ensure the same lane isn't used twice in a row
         if (startIndex == lastLaneUsed) {
-            if (decIndex) {
+            if (incrementIndex) {
                 startIndex++;
 
                 if (startIndex > IncrementalRoadMesh.Lanes) {
@@ -339,7 +339,7 @@ public class TrafficHandler : MonoBehaviour {
         for (int i = 0; i < IncrementalRoadMesh.Lanes; i++) {
             // as long as this isn't the first iteration, cycle through the choices
             if (i != 0) {
-                if (decIndex) {
+                if (incrementIndex) {
                     startIndex++;
 
                     if (startIndex > IncrementalRoadMesh.Lanes) {

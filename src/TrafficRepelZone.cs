@@ -30,8 +30,8 @@ public class TrafficRepelZone : MonoBehaviour
     {
         if (other.attachedRigidbody != null && other.attachedRigidbody.tag == "Traffic")
         {
-            Vector3 levelMove = (other.attachedRigidbody.transform.position - transform.position).normalized;
-            Vector3 repelDirFinal = levelMove;
+            Vector3 toVehicle = (other.attachedRigidbody.transform.position - transform.position).normalized;
+            Vector3 repelDirFinal = toVehicle;
 
             // In an edge lane the push always points toward the road interior; otherwise it goes
             // to whichever side the vehicle is on.
@@ -41,7 +41,7 @@ public class TrafficRepelZone : MonoBehaviour
                 repelDirFinal = -ourMovingObject.transform.right;
             else
             {
-                if (Vector3.Dot(transform.right, levelMove) > 0.0f)
+                if (Vector3.Dot(transform.right, toVehicle) > 0.0f)
                     repelDirFinal = ourMovingObject.transform.right;
                 else
                     repelDirFinal = -ourMovingObject.transform.right;

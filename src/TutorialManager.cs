@@ -463,8 +463,8 @@ public class TutorialManager : MonoBehaviour
     {
         // Track points 1000 units or more away are never chosen. If none qualifies, the target is
         // unchanged.
-        float dist = 1000f;
-        float tempDist;
+        float closestDist = 1000f;
+        float trackerDist;
         Transform closest = null;
         Transform tracker;
         foreach(Transform item in parentContainer)
@@ -476,10 +476,10 @@ public class TutorialManager : MonoBehaviour
                 // A positive dot product means the point lies in front of the bike.
                 if(Vector3.Dot(Player.Bike.transform.forward,dir) > 0f) //Only consider track points ahead of the player
                 {
-                    tempDist = dir.magnitude;
-                    if(tempDist < dist)
+                    trackerDist = dir.magnitude;
+                    if(trackerDist < closestDist)
                     {
-                        dist = tempDist;
+                        closestDist = trackerDist;
                         closest = tracker;
                     }
                 }

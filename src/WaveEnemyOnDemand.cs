@@ -51,19 +51,19 @@ public class WaveEnemyOnDemand : MonoBehaviour
             normal = -normal;
         }
 
-        Vector3 spawnPos = normal * enemy.spawnOffset.x + up * enemy.spawnOffset.y + direction * enemy.spawnOffset.z;
+        Vector3 spawnOffset = normal * enemy.spawnOffset.x + up * enemy.spawnOffset.y + direction * enemy.spawnOffset.z;
 
         // Casts a 3-unit sphere 15 units forward from the spot; any hit on the no-spawn layers
         // blocks it.
-        if (Physics.SphereCastNonAlloc(position + spawnPos, 3f, direction, WaveHandler.spawnOverlaps, 15, WaveHandler.noSpawnMask, QueryTriggerInteraction.Ignore) > 0)
+        if (Physics.SphereCastNonAlloc(position + spawnOffset, 3f, direction, WaveHandler.spawnOverlaps, 15, WaveHandler.noSpawnMask, QueryTriggerInteraction.Ignore) > 0)
         {
             // A flippable offset gets one try on the other side before giving up.
             if (enemy.flippableOffset)
             {
                 normal = -normal;
-                spawnPos = normal * enemy.spawnOffset.x + up * enemy.spawnOffset.y + direction * enemy.spawnOffset.z;
+                spawnOffset = normal * enemy.spawnOffset.x + up * enemy.spawnOffset.y + direction * enemy.spawnOffset.z;
 
-                if (Physics.SphereCastNonAlloc(position + spawnPos, 3f, direction, WaveHandler.spawnOverlaps, 15, WaveHandler.noSpawnMask, QueryTriggerInteraction.Ignore) > 0)
+                if (Physics.SphereCastNonAlloc(position + spawnOffset, 3f, direction, WaveHandler.spawnOverlaps, 15, WaveHandler.noSpawnMask, QueryTriggerInteraction.Ignore) > 0)
                 {
                     if (failureRepeatInterval >= 0)
                     {
@@ -87,6 +87,6 @@ public class WaveEnemyOnDemand : MonoBehaviour
         }
 
         // Can still return null when the prefab has no part manager; Update then keeps retrying.
-        return WaveHandler.SpawnAndPlaceEnemy(enemy, startDistance, spawnPos);
+        return WaveHandler.SpawnAndPlaceEnemy(enemy, startDistance, spawnOffset);
     }
 }

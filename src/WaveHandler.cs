@@ -227,7 +227,7 @@ public class WaveHandler : MonoBehaviour {
 		}
 
 		//Find an enemy by using the weighted average of them.  The lower the weight, the harder it is to be chosen.
-		int chosenEnemy = Random.Range(0, totalWeight);
+		int chosenWeight = Random.Range(0, totalWeight);
         int currentWeight = 0;
 
         for (int e = 0; e < enemyList.Length; e++) {
@@ -237,7 +237,7 @@ public class WaveHandler : MonoBehaviour {
                 if (!priorityOnly || enemyList[e].priority) {
                     //Find any enemy that is this weight or above the chosen weight.
                     currentWeight += enemyList[e].waveWeights[CurrentWave];
-                    if (chosenEnemy < currentWeight) {
+                    if (chosenWeight < currentWeight) {
                         //Found the enemy
                         return enemyList[e];
                     }
