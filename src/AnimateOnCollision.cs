@@ -9,9 +9,9 @@ public class AnimateOnCollision : MonoBehaviour
     void OnCollisionEnter(Collision collision)
     {
         // Builds a fresh list from tags on every collision.
-        List<string> tagy = new List<string>(tags);
+        List<string> tagList = new List<string>(tags);
 
-        if (tagy.Contains(collision.gameObject.tag))
+        if (tagList.Contains(collision.gameObject.tag))
         {
             GetComponent<Animator>().SetTrigger(triggerName);
         }

@@ -108,14 +108,14 @@ public class BossTrainCarManager : MonoBehaviour
         freeSpawns = new List<GameObject>();
         // Only the first min(maxCarsAtOnce, cars.Count) cars are spawned up front; the rest are
         // placed one by one as the player advances.
-        int num = (maxCarsAtOnce > cars.Count ? cars.Count : maxCarsAtOnce);
+        int initialCarCount = (maxCarsAtOnce > cars.Count ? cars.Count : maxCarsAtOnce);
 
         nextCarIndex = 0;
         nextPowerupIndex = 0;
         CurrentWave = 1;
         CurrentAdjacentIndex = 0;
 
-        for (int i = 0; i < num; ++i)
+        for (int i = 0; i < initialCarCount; ++i)
         {
             // Adjacent index is still 0 here, so car i starts at 42*i + initialAheadDistance, e.g.
             // car 3 at 176.
@@ -151,16 +151,16 @@ public class BossTrainCarManager : MonoBehaviour
         return PER_CAR_AHEAD_STEP * (carIndex - CurrentAdjacentIndex);
     }
 
-    public static void AssignFreeCars(List<GameObject> cars)
+    public static void AssignFreeCars(List<GameObject> spawns)
     {
         // Empty lists are ignored; freeSpawns must exist, so this is only valid after Start has
         // run.
-        if (cars.Count <= 0)
+        if (spawns.Count <= 0)
         {
             return;
         }
 
-        freeSpawns.AddRange(cars);
+        freeSpawns.AddRange(spawns);
     }
 
     /// <summary>

@@ -34,9 +34,9 @@ public class BossTrainPartManager : MonoBehaviour
 
         turretsEnabled = enabled;
 
-        foreach (TurretFireControl eye in fireControls)
+        foreach (TurretFireControl fireControl in fireControls)
         {
-            eye.FireLocked = !enabled;
+            fireControl.FireLocked = !enabled;
         }
     }
 }

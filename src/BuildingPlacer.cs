@@ -100,9 +100,9 @@ public class BuildingPlacer : MonoBehaviour
         bldgObject.transform.eulerAngles = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, transform.eulerAngles.z);
         bldgObject.transform.Rotate(Vector3.up, yawAngle, Space.World);
 
-        float scaleDiff = Random.Range(min, max);
+        float scale = Random.Range(min, max);
 
-        bldgObject.transform.localScale = new Vector3(scaleDiff, scaleDiff, scaleDiff);
+        bldgObject.transform.localScale = new Vector3(scale, scale, scale);
 
         if (building.CollidesWithRoad(ref roadChunkHit))
         {
@@ -145,9 +145,9 @@ public class BuildingPlacer : MonoBehaviour
 
         bldgObject.transform.eulerAngles = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y + yawAngle, transform.eulerAngles.z);
 
-        float scaleDiff = Random.Range(min, max);
+        float scale = Random.Range(min, max);
 
-        bldgObject.transform.localScale = new Vector3(scaleDiff, scaleDiff, scaleDiff);
+        bldgObject.transform.localScale = new Vector3(scale, scale, scale);
 
         if (building.CollidesWithRoad(ref roadChunkHit))
         {

@@ -124,9 +124,9 @@ public class DecorHandler : MonoBehaviour{
         // At cap, inactive objects are reused. Otherwise a new one is created inactive and later
         // activated by the placer.
         if (placedDecor.Count >= maxAtOnce) {
-            foreach (GameObject pickup in placedDecor) {
-                if (!pickup.activeSelf) {
-                    return pickup;
+            foreach (GameObject placedObject in placedDecor) {
+                if (!placedObject.activeSelf) {
+                    return placedObject;
                 }
             } 
         }

@@ -344,41 +344,40 @@ public class DreadnaughtMovement : EnemyMovement {
     }
 
     private Vector3 GetLateralForceDirection() {
-        // The names are swapped: finalRightDistance holds the vertical error and finalUpDistance
-        // the lateral error. Both are scaled so an error of maxDistanceForce gives full force.
-        float finalRightDistance = (relativeMoveTarget.y - transform.localPosition.y) / maxDistanceForce;
-        float finalUpDistance = (relativeMoveTarget.x - transform.localPosition.x) / maxDistanceForce;
+        // Both errors are scaled so an error of maxDistanceForce gives full force.
+        float finalVerticalDistance = (relativeMoveTarget.y - transform.localPosition.y) / maxDistanceForce;
+        float finalLateralDistance = (relativeMoveTarget.x - transform.localPosition.x) / maxDistanceForce;
 
         if(phaseController.CurrentPhase > 0) {
             if(animController.CurrentPattern == DreadPattern.Stab || animController.CurrentPattern == DreadPattern.RushStab) {
                 // Stab patterns undo that division, so even small errors reach full force after
                 // clamping. RushStab does this only vertically.
-                finalRightDistance *= maxDistanceForce;
+                finalVerticalDistance *= maxDistanceForce;
 
                 if(animController.CurrentPattern == DreadPattern.Stab) {
-                    finalUpDistance *= maxDistanceForce;
+                    finalLateralDistance *= maxDistanceForce;
                 }
             }
         }
 
-        finalUpDistance = Mathf.Clamp(finalUpDistance, -1f, 1f);
-        finalRightDistance = Mathf.Clamp(finalRightDistance, -1f, 1f);
+        finalLateralDistance = Mathf.Clamp(finalLateralDistance, -1f, 1f);
+        finalVerticalDistance = Mathf.Clamp(finalVerticalDistance, -1f, 1f);
 
         if(animController.Blocking) {
-            finalUpDistance *= blockingSpeedAdjustment;
-            finalRightDistance *= blockingSpeedAdjustment;
+            finalLateralDistance *= blockingSpeedAdjustment;
+            finalVerticalDistance *= blockingSpeedAdjustment;
         }
         else {
-            finalUpDistance *= currentLateralAdjustment;
-            finalRightDistance *= currentVerticalAdjustment;
+            finalLateralDistance *= currentLateralAdjustment;
+            finalVerticalDistance *= currentVerticalAdjustment;
         }
 
         // The lean follows the force smoothly, and the lateral lean is inverted.
-        rightLean = Mathf.Lerp(rightLean, -finalUpDistance, Time.fixedDeltaTime * leanSpeed);
-        upLean = Mathf.Lerp(upLean, finalRightDistance, Time.fixedDeltaTime * leanSpeed);
+        rightLean = Mathf.Lerp(rightLean, -finalLateralDistance, Time.fixedDeltaTime * leanSpeed);
+        upLean = Mathf.Lerp(upLean, finalVerticalDistance, Time.fixedDeltaTime * leanSpeed);
         animController.MovementLean(rightLean, upLean);
 
-        return CalculateLateralForce(finalUpDistance, finalRightDistance);
+        return CalculateLateralForce(finalLateralDistance, finalVerticalDistance);
     }
 
     private void SetEvadeMoveTarget() {
