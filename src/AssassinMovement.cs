@@ -67,7 +67,7 @@ public class AssassinMovement : EnemyMovement
 		{
 			// Lanes are numbered from 1 and centred on x = 0; with 3 lanes of width 4, lane 1
 			// gives (1 - 2) * 4 = -4 and lane 3 gives +4.
-			return (trafficLane - ((int)IncrementalRoadMesh.Lanes + 1) / 2f) * IncrementalRoadMesh.LaneWidth;
+			return (trafficLane - (IncrementalRoadMesh.Lanes + 1) / 2f) * IncrementalRoadMesh.LaneWidth;
 		}
 	}
 
@@ -77,7 +77,7 @@ public class AssassinMovement : EnemyMovement
 		{
 			// Inverse of LaneOffset, rounded to the nearest lane; x = -4 with 3 lanes of width 4
 			// gives -1 + 2 = 1.
-			return (int)Mathf.RoundToInt((transform.localPosition.x / IncrementalRoadMesh.LaneWidth) + (IncrementalRoadMesh.Lanes + 1) / 2f);
+			return Mathf.RoundToInt((transform.localPosition.x / IncrementalRoadMesh.LaneWidth) + (IncrementalRoadMesh.Lanes + 1) / 2f);
 		}
 	}
 
@@ -102,7 +102,7 @@ public class AssassinMovement : EnemyMovement
 			trafficSpeed = trafficAverageSpeed + Random.Range(-trafficSpeedVariance, trafficSpeedVariance);
 			// Random.Range with ints excludes the upper bound, so adding 1 yields lanes 1..Lanes
 			// to match LaneOffset.
-			trafficLane = Random.Range(0, (int)IncrementalRoadMesh.Lanes) + 1;
+			trafficLane = Random.Range(0, IncrementalRoadMesh.Lanes) + 1;
 			if (trailEffect != null) { trailEffect.emitting = false; }
 		}
 	}

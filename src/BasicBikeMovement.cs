@@ -369,7 +369,7 @@ public class BasicBikeMovement : EnemyMovement
 
             // The ray starts 2 units above the bike and reaches 3 units down, so it finds road up
             // to 1 unit below the bike's origin. Only objects tagged RoadChunk end the fall.
-            if (Physics.RaycastNonAlloc(transform.position + transform.up * 2f, -transform.up, roadHit, 3f, (int) roadLayer, QueryTriggerInteraction.Ignore) > 0)
+            if (Physics.RaycastNonAlloc(transform.position + transform.up * 2f, -transform.up, roadHit, 3f, roadLayer, QueryTriggerInteraction.Ignore) > 0)
             {
                 if (roadHit[0].collider.gameObject.tag.Contains("RoadChunk"))
                 {

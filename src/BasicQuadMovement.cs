@@ -61,8 +61,7 @@ public class BasicQuadMovement : EnemyMovement {
         // The perch is spawned once, after placement finishes, and the side it is on fixes which
         // way the leap pushes.
         if (PlacementFinished && !perchPlaced && perchObject != null) {
-            Transform temp = GameObject.Instantiate(perchObject, transform.position, Quaternion.identity);
-            perch = temp.GetComponent<QuadPerch>();
+            perch = GameObject.Instantiate(perchObject, transform.position, Quaternion.identity).GetComponent<QuadPerch>();
             perch.Initialize(transform);
             perchedRightSide = RoadCenterDistance > 0f;
             perchPlaced = true;
@@ -101,32 +100,32 @@ public class BasicQuadMovement : EnemyMovement {
     }
 
     private float GetSpeedTarget() {
-        float tempSpeed = follower.speed;
+        float speedTarget = follower.speed;
         // True when the quad is already wide of the player, so it can overtake at full speed.
-        bool noSideClearance = Mathf.Abs(rightDistance) >= sideClearance;
+        bool hasSideClearance = Mathf.Abs(rightDistance) >= sideClearance;
         if (animController.Staggered) {
-            tempSpeed = Player.Follower.speed + 10f;
+            speedTarget = Player.Follower.speed + 10f;
         } else if (forwardDistance > leadDistance) { //Too Far Ahead
             // Past the lead distance it slows relative to the player; for example, 10 beyond with
             // an easing of 15 runs 0.67 slower.
-            tempSpeed = Player.Follower.speed - (forwardDistance - leadDistance) / nearTargetEasing;
-        } else if (forwardDistance > 0 || noSideClearance) { //In Front
-            tempSpeed = maxSpeed;
+            speedTarget = Player.Follower.speed - (forwardDistance - leadDistance) / nearTargetEasing;
+        } else if (forwardDistance > 0 || hasSideClearance) { //In Front
+            speedTarget = maxSpeed;
         } else if (forwardDistance > -tailgateDistance) { //Near
             // Within tailgate range the speed offset equals forwardDistance, so the further behind
             // it is, the slower it goes.
-            tempSpeed = Player.Follower.speed + forwardDistance;
+            speedTarget = Player.Follower.speed + forwardDistance;
         } else { //Too Close
-            tempSpeed = Player.Follower.speed - (forwardDistance + tailgateDistance) / nearTargetEasing;
+            speedTarget = Player.Follower.speed - (forwardDistance + tailgateDistance) / nearTargetEasing;
         }
 
-        if (tempSpeed > maxSpeed) { //Too Fast
-            tempSpeed = maxSpeed;
-        } else if (tempSpeed < minSpeed) { //Too Slow
-            tempSpeed = minSpeed;
+        if (speedTarget > maxSpeed) { //Too Fast
+            speedTarget = maxSpeed;
+        } else if (speedTarget < minSpeed) { //Too Slow
+            speedTarget = minSpeed;
         }
 
-        return tempSpeed;
+        return speedTarget;
     }
 
     private Vector3 GetLateralForceDirection() {

@@ -7,7 +7,6 @@ using UnityEngine;
 public class BurstOnEnable : MonoBehaviour {
     // Start is called before the first frame update
     void Start() {
-        BursterExplosion b = GetComponent<BursterExplosion>();
-        b.Explode();
+        GetComponent<BursterExplosion>().Explode();
     }
 }

@@ -38,7 +38,7 @@ public class Burster : MonoBehaviour {
         if (!exploded && !other.isTrigger && !projectile.registeredHit && (triggeringLayers & (1 << other.gameObject.layer)) == (1 << other.gameObject.layer)) {
             exploded = true;
             projectile.registeredHit = true;
-            Transform explosion = (Transform)Instantiate(explosionPrefab, transform.position, transform.rotation);
+            Transform explosion = Instantiate(explosionPrefab, transform.position, transform.rotation);
             // The explosion carries on with the projectile's velocity.
             explosion.gameObject.GetComponent<Rigidbody>().velocity = GetComponent<Rigidbody>().velocity;
             explosion.gameObject.GetComponent<BursterExplosion>().Explode();

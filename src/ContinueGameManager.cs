@@ -23,11 +23,10 @@ public class ContinueGameManager : MonoBehaviour
 		else if (DataManager.SavedCheckpoint != StageCheckpoint.None)
 		{
 			continueButton.SetActive(value: true);
-			int i = 0;
 			// Index 0 to 5 map in order to Industrial, Spaceport, Coast, Pitch, Military and
 			// Outskirts; only the button for the saved checkpoint stays visible, so the array
 			// order must match.
-			for (int num = stageButtons.Length; i < num; i++)
+			for (int i = 0; i < stageButtons.Length; i++)
 			{
 				if ((DataManager.SavedCheckpoint == StageCheckpoint.Industrial && i == 0) || (DataManager.SavedCheckpoint == StageCheckpoint.Spaceport && i == 1) || (DataManager.SavedCheckpoint == StageCheckpoint.Coast && i == 2) || (DataManager.SavedCheckpoint == StageCheckpoint.Pitch && i == 3) || (DataManager.SavedCheckpoint == StageCheckpoint.Military && i == 4) || (DataManager.SavedCheckpoint == StageCheckpoint.Outskirts && i == 5))
 				{

@@ -144,19 +144,16 @@ public class EndlessWaveHandler : MonoBehaviour
                 // WaveC also goes to LullA but then leads to WaveC.
                 if (musicMarker == FMODMarker.WaveA)
                 {
-                    FMODMarker marker = FMODMarker.LullA;
-                    MasterAudioController.FMODManager.SetParameter(marker);
+                    MasterAudioController.FMODManager.SetParameter(FMODMarker.LullA);
                     fromWaveA = true;
                 }
                 else if (musicMarker == FMODMarker.WaveB)
                 {
-                    FMODMarker marker = FMODMarker.LullB;
-                    MasterAudioController.FMODManager.SetParameter(marker);
+                    MasterAudioController.FMODManager.SetParameter(FMODMarker.LullB);
                 }
                 else if (musicMarker == FMODMarker.WaveC)
                 {
-                    FMODMarker marker = FMODMarker.LullA;
-                    MasterAudioController.FMODManager.SetParameter(marker);
+                    MasterAudioController.FMODManager.SetParameter(FMODMarker.LullA);
                     fromWaveA = false;
                 }
                 else if (musicMarker != FMODMarker.LullA && musicMarker != FMODMarker.LullB)
@@ -195,10 +192,10 @@ public class EndlessWaveHandler : MonoBehaviour
         {
             followerComponent.StartDistance = startDistance;
 
-            EnemyPartManager partManger = spawn.GetComponent<EnemyPartManager>();
-            if (partManger != null)
+            EnemyPartManager partManager = spawn.GetComponent<EnemyPartManager>();
+            if (partManager != null)
             {
-                partManger.ConfigureByName(enemy.variant, true);
+                partManager.ConfigureByName(enemy.variant, true);
             }
             else
             {
@@ -339,20 +336,17 @@ public class EndlessWaveHandler : MonoBehaviour
         {
             if (fromWaveA)
             {
-                FMODMarker marker1 = FMODMarker.WaveB;
-                MasterAudioController.FMODManager.SetParameter(marker1);
+                MasterAudioController.FMODManager.SetParameter(FMODMarker.WaveB);
             }
             else
             {
-                FMODMarker marker1 = FMODMarker.WaveC;
-                MasterAudioController.FMODManager.SetParameter(marker1);
+                MasterAudioController.FMODManager.SetParameter(FMODMarker.WaveC);
             }
             CurrentWave.CurrentWaveState = WaveState.Finished;
         }
         else if (newMarker == FMODMarker.LullBEnd)
         {
-            FMODMarker marker1 = FMODMarker.WaveC;
-            MasterAudioController.FMODManager.SetParameter(marker1);
+            MasterAudioController.FMODManager.SetParameter(FMODMarker.WaveC);
             CurrentWave.CurrentWaveState = WaveState.Finished;
         }
 

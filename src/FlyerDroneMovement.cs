@@ -72,9 +72,7 @@ public class FlyerDroneMovement : EnemyMovement
     {
         base.FixedUpdate();
 
-        Vector3 lateralForce = GetLateralForceDirection();
-
-        rb.AddForce(lateralForce);
+        rb.AddForce(GetLateralForceDirection());
     }
 
     private float GetSpeedTarget()

@@ -71,9 +71,7 @@ public class FlyerMovementApproach : EnemyMovement
     {
         base.FixedUpdate();
 
-        Vector3 lateralForce = GetLateralForceDirection();
-
-        rb.AddForce(lateralForce);
+        rb.AddForce(GetLateralForceDirection());
     }
 
     private float GetSpeedTarget()

@@ -24,7 +24,6 @@ public class GenerateRoadFromWaypoints : MonoBehaviour
         {
             return;
         }
-        BezierPath bezierPath = new BezierPath(waypoints, closedLoop, PathSpace.xyz);
-        creator.bezierPath = bezierPath;
+        creator.bezierPath = new BezierPath(waypoints, closedLoop, PathSpace.xyz);
     }
 }

@@ -28,8 +28,7 @@ public class HitEffects : MonoBehaviour
 		}
 		
         // hitClips must hold at least one clip.
-        int pos = Random.Range(0, hitClips.Length);
-        AudioClip hitEffect = hitClips[pos];
+        AudioClip hitEffect = hitClips[Random.Range(0, hitClips.Length)];
         // Destruction comes 0.1 seconds after the clip would end, measured in scaled time.
         destroyAt = Time.time + hitEffect.length + 0.1f;
 

@@ -129,7 +129,7 @@ public class PlayerMissile : MonoBehaviour
 		// Set before Destroy so collision and FixedUpdate calls in the same frame do not explode
 		// the missile twice.
 		exploded = true;		
-		Component impact = (Transform)Instantiate(explosionPrefab, transform.position, transform.rotation);
+		Component impact = Instantiate(explosionPrefab, transform.position, transform.rotation);
 		// The explosion inherits the missile's velocity so it keeps moving with it.
 		impact.gameObject.GetComponent<Rigidbody>().velocity = rb.velocity;
 		impact.gameObject.GetComponent<BursterExplosion>().Explode();

@@ -100,7 +100,7 @@ public class ScoreEvaluator : MonoBehaviour
 		{
 			// Divides by difficultyModifier, so a zero value would make the result infinite or
 			// undefined. E.g. 5000 - 200*10/2 = 4000.
-			int score = Mathf.FloorToInt( noDamageScore - (damageTaken * pointsPerHPLost / (float)DataManager.saveData.difficultyModifier) );
+			int score = Mathf.FloorToInt( noDamageScore - (damageTaken * pointsPerHPLost / DataManager.saveData.difficultyModifier) );
 
 			if( score < 0 )
 			{

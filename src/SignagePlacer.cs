@@ -64,10 +64,9 @@ public class SignagePlacer : MonoBehaviour {
         if (bldgDist > maxDistance) { //Points are generated when the building is static, so this check prevents signs from being generated when the building has moved too far from the road
             return;
         }
-        int pointIndex;
         // Stops when the points run out or both sign kinds are at their max. One failed roll ends
         // all further placement.
-        for (pointIndex = 0; signPoints.Count > pointIndex && (placed < maxSigns || placedSmall < maxSmallSigns); pointIndex++) {
+        for (int pointIndex = 0; signPoints.Count > pointIndex && (placed < maxSigns || placedSmall < maxSmallSigns); pointIndex++) {
             float chance = placed + placedSmall < 1 ? signChance : additionalSignChance;
             if (Random.Range(0f, 1f) > chance) {
                 break;
@@ -122,8 +121,7 @@ public class SignagePlacer : MonoBehaviour {
         if (bldgDist > maxDistance) { //Points are generated when the building is static, so this check prevents decor from being generated when the building has moved too far from the road
             return;
         }
-        int pointIndex;
-        for (pointIndex = 0; decorPoints.Count > pointIndex && placed < maxDecor; pointIndex++) {
+        for (int pointIndex = 0; decorPoints.Count > pointIndex && placed < maxDecor; pointIndex++) {
             float chance = placed < 1 ? decorChance : additionaDecorChance;
             if (Random.Range(0f, 1f) > chance) {
                 break;

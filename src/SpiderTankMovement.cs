@@ -56,8 +56,7 @@ public class SpiderTankMovement : EnemyMovement
     {
         base.Update();
 
-        float speedTarget = GetSpeedTarget();
-        follower.TargetSpeed = speedTarget;
+        follower.TargetSpeed = GetSpeedTarget();
         // Check if we can jump 
         if (Time.time >= lastJumpAt + JUMP_COOLDOWN)
         {
@@ -88,9 +87,7 @@ public class SpiderTankMovement : EnemyMovement
     protected override void FixedUpdate()
     {
         base.FixedUpdate();
-        Vector3 lateralDirection = GetLateralForceDirection();
-
-        rb.AddForce(lateralDirection);
+        rb.AddForce(GetLateralForceDirection());
     }
 
     float GetSpeedTarget()

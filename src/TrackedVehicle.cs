@@ -82,7 +82,7 @@ public class TrackedVehicle : MonoBehaviour
         else
         {
             trackedImage.enabled = true;
-            getRect.localPosition = (Vector3)(posDif * proxyUI.CurrentRangeFinder.worldToLocalScale);
+            getRect.localPosition = posDif * proxyUI.CurrentRangeFinder.worldToLocalScale;
         }
 
         

@@ -155,7 +155,7 @@ public class TrafficHandler : MonoBehaviour {
     public bool CreateVehicle(Transform vehicle) {
         // The object is created before its lane is known, because the lane check needs its mover's
         // check length; if no lane is free the object is destroyed.
-        Transform vehicleTransform = Instantiate(vehicle) as Transform;
+        Transform vehicleTransform = Instantiate(vehicle);
         Follower vehicleFollower = vehicleTransform.GetComponent<Follower>();
         TrafficMovement vehicleMover = vehicleTransform.gameObject.GetComponentInChildren<TrafficMovement>();
         TrafficInfo vehicleInfo = new TrafficInfo(vehicleTransform.gameObject, vehicleFollower, vehicleMover);

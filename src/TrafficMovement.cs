@@ -312,9 +312,7 @@ public class TrafficMovement : MonoBehaviour {
     public Vector2 TrackerCoords()
     {
         Vector3 myCoords = Player.Bike.transform.InverseTransformPoint(transform.position);
-        Vector2 xzCoords = new Vector2(myCoords.x, myCoords.z);
-        
-        return xzCoords;
+        return new Vector2(myCoords.x, myCoords.z);
     }
 
     /// <summary>
