@@ -215,7 +215,7 @@ public class ArmedBikeMovement : EnemyMovement
 				{
 					lateralMoveDirection = Mathf.Lerp(lateralMoveDirection, 0f, Time.fixedDeltaTime * reactionSpeed);
 				}
-				else if (Mathf.Abs(Player.RoadCenterDistance) > 3f)
+				else if (Mathf.Abs(Player.RoadCenterDistance) > CENTRAL_PASSING_DEADZONE)
 				{
 					if (Player.RoadCenterDistance < 0f)
 					{

@@ -295,7 +295,7 @@ public class AssassinMovement : EnemyMovement
 				{
 					lateralMoveDirection = 0f;
 				}
-				else if (Mathf.Abs(Player.RoadCenterDistance) > 3f)
+				else if (Mathf.Abs(Player.RoadCenterDistance) > CENTRAL_PASSING_DEADZONE)
 				{
 					if (Player.RoadCenterDistance < 0f)
 					{

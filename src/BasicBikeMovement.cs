@@ -310,7 +310,7 @@ public class BasicBikeMovement : EnemyMovement
                         {
                             lateralMoveDirection = Mathf.Lerp(lateralMoveDirection, 0f, Time.fixedDeltaTime * reactionSpeed);
                         }
-                        else if (Mathf.Abs(Player.RoadCenterDistance) > 3f)
+                        else if (Mathf.Abs(Player.RoadCenterDistance) > CENTRAL_PASSING_DEADZONE)
                         {
                             if (Player.RoadCenterDistance < 0)
                             {

@@ -160,7 +160,7 @@ public class BasicQuadMovement : EnemyMovement {
                 } else if (Mathf.Abs(rightDistance) >= sideClearance) { //Wide Enough
                     animController.TargetLean = 0f;
                 } else {  // Near center
-                    if (Mathf.Abs(Player.RoadCenterDistance) > 3f) { //Not in center of road
+                    if (Mathf.Abs(Player.RoadCenterDistance) > CENTRAL_PASSING_DEADZONE) { //Not in center of road
                         if (Player.RoadCenterDistance < 0f) { //Lean Right
                             animController.TargetLean = 1f;
                         } else { //Lean Left

@@ -93,7 +93,7 @@ public class BossSpawner : MonoBehaviour {
         // Any hit on noSpawnMask within 15 units along the path, with triggers included, blocks
         // this position.
         if (Physics.SphereCastNonAlloc(pathPos + placementOffset, bossSpawnCheckRadius, pathDirection,
-            WaveHandler.spawnOverlaps, 15f, WaveHandler.noSpawnMask, QueryTriggerInteraction.Collide) > 0) {
+            WaveHandler.spawnOverlaps, WaveHandler.AHEAD_CLEAR_DISTANCE, WaveHandler.noSpawnMask, QueryTriggerInteraction.Collide) > 0) {
             // try the opposite side if the check failed:
             // don't bother changing the normal like for normal enemies and just negate the x component
             if (bossEnemyProfile.flippableOffset) {
@@ -102,7 +102,7 @@ public class BossSpawner : MonoBehaviour {
                 placementOffset = new Vector3(-placementOffset.x, placementOffset.y, placementOffset.z);
                     
                 if (Physics.SphereCastNonAlloc(pathPos + placementOffset, bossSpawnCheckRadius, pathDirection,
-                    WaveHandler.spawnOverlaps, 15f, WaveHandler.noSpawnMask, QueryTriggerInteraction.Collide) > 0) {
+                    WaveHandler.spawnOverlaps, WaveHandler.AHEAD_CLEAR_DISTANCE, WaveHandler.noSpawnMask, QueryTriggerInteraction.Collide) > 0) {
                     return false;
                 }
             }

@@ -173,7 +173,7 @@ public class BossTrainCarManager : MonoBehaviour
         {
             // Uses the adjacent index from before this update, plus a 10 unit margin past the
             // player's current path distance.
-            float targetAhead = ((nextCarIndex - CurrentAdjacentIndex) * PER_CAR_AHEAD_STEP) + 10.0f + Player.DistanceOnPath;
+            float targetAhead = ((nextCarIndex - CurrentAdjacentIndex) * PER_CAR_AHEAD_STEP) + BossTrainBehavior.LEAD_DISTANCE + Player.DistanceOnPath;
             PlaceCar(targetAhead);
         }
 

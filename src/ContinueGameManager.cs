@@ -59,22 +59,22 @@ public class ContinueGameManager : MonoBehaviour
 		Player.SidearmPowerUp = (PowerUpType)DataManager.saveData.checkpointSidearmPower;
 		Player.GrenadeCount = DataManager.saveData.checkpointGrenade;
 		Player.MissileCount = DataManager.saveData.checkpointMissiles;
-		// The main gun list is rebuilt from four saved slots; a slot value of 12 means empty and
+		// The main gun list is rebuilt from four saved slots; a slot holding BaseFiring is empty and
 		// is skipped.
 		Player.MainGunPowerUps.Clear();
-		if (DataManager.saveData.checkpointGunPower1 != 12)
+		if (DataManager.saveData.checkpointGunPower1 != (int)PowerUpType.BaseFiring)
 		{
 			Player.MainGunPowerUps.Add((PowerUpType)DataManager.saveData.checkpointGunPower1);
 		}
-		if (DataManager.saveData.checkpointGunPower2 != 12)
+		if (DataManager.saveData.checkpointGunPower2 != (int)PowerUpType.BaseFiring)
 		{
 			Player.MainGunPowerUps.Add((PowerUpType)DataManager.saveData.checkpointGunPower2);
 		}
-		if (DataManager.saveData.checkpointGunPower3 != 12)
+		if (DataManager.saveData.checkpointGunPower3 != (int)PowerUpType.BaseFiring)
 		{
 			Player.MainGunPowerUps.Add((PowerUpType)DataManager.saveData.checkpointGunPower3);
 		}
-		if (DataManager.saveData.checkpointGunPower4 != 12)
+		if (DataManager.saveData.checkpointGunPower4 != (int)PowerUpType.BaseFiring)
 		{
 			Player.MainGunPowerUps.Add((PowerUpType)DataManager.saveData.checkpointGunPower4);
 		}

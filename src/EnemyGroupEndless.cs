@@ -125,8 +125,8 @@ public class EnemyGroupEndless {
             // replaces it with a shorter retry.
             nextSpawn = Time.time + betweenSpawns * Mathf.Pow(pick.strength, spawnTimeExponent);
 
-            if (Physics.SphereCastNonAlloc(pathPos + placementOffset, 3f, pathDirection,
-                WaveHandler.spawnOverlaps, 15f, WaveHandler.noSpawnMask, QueryTriggerInteraction.Collide) > 0) {
+            if (Physics.SphereCastNonAlloc(pathPos + placementOffset, WaveHandler.SPAWN_RADIUS, pathDirection,
+                WaveHandler.spawnOverlaps, WaveHandler.AHEAD_CLEAR_DISTANCE, WaveHandler.noSpawnMask, QueryTriggerInteraction.Collide) > 0) {
                 // try the opposite side if the check failed by flipping the normal
                 if (pick.flippableOffset) {
                     // Unlike the boss, the offset here is rebuilt from the flipped normal.
@@ -135,8 +135,8 @@ public class EnemyGroupEndless {
                                       pathCross * pick.spawnOffset.y +
                                       pathDirection * pick.spawnOffset.z;
                     
-                    if (Physics.SphereCastNonAlloc(pathPos + placementOffset, 3f, pathDirection,
-                        WaveHandler.spawnOverlaps, 15f,
+                    if (Physics.SphereCastNonAlloc(pathPos + placementOffset, WaveHandler.SPAWN_RADIUS, pathDirection,
+                        WaveHandler.spawnOverlaps, WaveHandler.AHEAD_CLEAR_DISTANCE,
                         WaveHandler.noSpawnMask, QueryTriggerInteraction.Collide) > 0) {
                         nextSpawn = Time.time + 0.5f; // try again shortly
                         return;

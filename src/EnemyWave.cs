@@ -161,14 +161,14 @@ public class EnemyGroup
             // Allow next enemy to be selected early in case spawn logic doesn't take long.
             nextSpawn = Time.time + betweenSpawns;
 
-            if (Physics.SphereCastNonAlloc(position + spawnPos, 3f, direction, WaveHandler.spawnOverlaps, 15, WaveHandler.noSpawnMask, QueryTriggerInteraction.Ignore) > 0)
+            if (Physics.SphereCastNonAlloc(position + spawnPos, WaveHandler.SPAWN_RADIUS, direction, WaveHandler.spawnOverlaps, WaveHandler.AHEAD_CLEAR_DISTANCE, WaveHandler.noSpawnMask, QueryTriggerInteraction.Ignore) > 0)
             {
                 if (enemy.flippableOffset)
                 {
                     normal = -normal;
                     spawnPos = normal * enemy.spawnOffset.x + up * enemy.spawnOffset.y + direction * enemy.spawnOffset.z;
 
-                    if (Physics.SphereCastNonAlloc(position + spawnPos, 3f, direction, WaveHandler.spawnOverlaps, 15, WaveHandler.noSpawnMask, QueryTriggerInteraction.Ignore) > 0)
+                    if (Physics.SphereCastNonAlloc(position + spawnPos, WaveHandler.SPAWN_RADIUS, direction, WaveHandler.spawnOverlaps, WaveHandler.AHEAD_CLEAR_DISTANCE, WaveHandler.noSpawnMask, QueryTriggerInteraction.Ignore) > 0)
                     {
                         // Space is too crowded to spawn near the player. Skip for now and retry with a different type.
                         nextSpawn = Time.time + 0.5f;

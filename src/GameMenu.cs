@@ -447,7 +447,7 @@ public class GameMenu: MonoBehaviour
 			{
 				StartCoroutine(LoadNextStage(nextStage, activate));
 			}
-			else if (StageAdvancer.NextStage <= 0 || isDemo)
+			else if (StageAdvancer.NextStage <= MAIN_SCENE_INDEX || isDemo)
 			{
 				StartCoroutine(LoadNextStage("00_title", activate));
 			}

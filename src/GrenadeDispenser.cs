@@ -161,10 +161,9 @@ public class GrenadeDispenser : Interactable
     {
         int count = anim.GetInteger("GrenadeCount");
 
-        // The increments are literals, so GRENADES_PER_POWERUP does not affect them. The result is
-        // then capped at 8; for example, 6 + 4 = 10 becomes 8.
+        // The result is then capped at 8; for example, 6 + 4 = 10 becomes 8.
         if(type == PowerUpType.Grenade)
-            count += 2;
+            count += GRENADES_PER_POWERUP;
         else if (type == PowerUpType.GrenadeLarge)
             count += 4;
 

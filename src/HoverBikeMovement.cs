@@ -347,7 +347,7 @@ public class HoverBikeMovement : EnemyMovement
                                 // we are clear of the player, but not alongside, we should move towards a center position
                                 xDif = Mathf.Lerp(xDif, 0f, Time.fixedDeltaTime * reactSpeed);
                             }
-                            else if (Mathf.Abs(Player.RoadCenterDistance) > 3f)
+                            else if (Mathf.Abs(Player.RoadCenterDistance) > CENTRAL_PASSING_DEADZONE)
                             {
                                 // we don't necessarily need to wobble, but be certain to move out of the way
                                 if (Player.RoadCenterDistance < 0)

@@ -174,32 +174,32 @@ public class MainGunPowerupDisplay : MonoBehaviour
         {
             // Language 0 picks the default clip and 1 the JP clip. Any other value leaves the
             // previous clip on the source and plays that again.
-            if (DataManager.saveData.language == 0) source.clip = spreadClip;
-            else if (DataManager.saveData.language == 1) source.clip = spreadClipJP;
+            if (DataManager.saveData.language == (int)LanguageId.English) source.clip = spreadClip;
+            else if (DataManager.saveData.language == (int)LanguageId.Japanese) source.clip = spreadClipJP;
             source.Play();
         }
         else if (playedAudio == PowerUpType.MachineGun)
         {
-            if (DataManager.saveData.language == 0) source.clip = mGunClip;
-            else if (DataManager.saveData.language == 1) source.clip = mGunClipJP;
+            if (DataManager.saveData.language == (int)LanguageId.English) source.clip = mGunClip;
+            else if (DataManager.saveData.language == (int)LanguageId.Japanese) source.clip = mGunClipJP;
             source.Play();
         }
         else if (playedAudio == PowerUpType.MLaser)
         {
-            if (DataManager.saveData.language == 0) source.clip = beamClip;
-            else if (DataManager.saveData.language == 1) source.clip = beamClipJP;
+            if (DataManager.saveData.language == (int)LanguageId.English) source.clip = beamClip;
+            else if (DataManager.saveData.language == (int)LanguageId.Japanese) source.clip = beamClipJP;
             source.Play();
         }
         else if (playedAudio == PowerUpType.Twin)
         {
-            if (DataManager.saveData.language == 0) source.clip = twinClip;
-            else if (DataManager.saveData.language == 1) source.clip = twinClipJP;
+            if (DataManager.saveData.language == (int)LanguageId.English) source.clip = twinClip;
+            else if (DataManager.saveData.language == (int)LanguageId.Japanese) source.clip = twinClipJP;
             source.Play();
         }
         else if (playedAudio == PowerUpType.Burster)
         {
-            if (DataManager.saveData.language == 0) source.clip = burstClip;
-            else if (DataManager.saveData.language == 1) source.clip = burstClipJP;
+            if (DataManager.saveData.language == (int)LanguageId.English) source.clip = burstClip;
+            else if (DataManager.saveData.language == (int)LanguageId.Japanese) source.clip = burstClipJP;
             source.Play();
         }
     }

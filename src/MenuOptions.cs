@@ -25,8 +25,7 @@ public class MenuOptions : MonoBehaviour
     }
 
     /// <summary>
-    /// Every stepped setting is shown as an integer 0..DISPLAY_MAX; the conversion helpers below
-    /// also hardcode 10, so changing this alone breaks the mapping.
+    /// Every stepped setting is shown as an integer 0..DISPLAY_MAX.
     /// </summary>
     private const int DISPLAY_MAX = 10;
 
@@ -489,7 +488,7 @@ public class MenuOptions : MonoBehaviour
     /// Only id 1 shows "JP"; every other id, including any added later, shows "EN".
     /// </summary>
     private void SetLanguageDisplay() {
-        if (DataManager.saveData.language == 1) {
+        if (DataManager.saveData.language == (int)LanguageId.Japanese) {
             languageDisplayCode.text = "JP";
         }
         else {
@@ -503,7 +502,7 @@ public class MenuOptions : MonoBehaviour
     /// </summary>
     private int GetDisplayValueFromTrue(float trueVal, float trueMin, float trueMax)
     {
-        int value = Mathf.RoundToInt(10 * (trueVal - trueMin) / (trueMax - trueMin));
+        int value = Mathf.RoundToInt(DISPLAY_MAX * (trueVal - trueMin) / (trueMax - trueMin));
         if (value < 0)
             return 0;
         else if(value > DISPLAY_MAX)
@@ -517,7 +516,7 @@ public class MenuOptions : MonoBehaviour
     /// </summary>
     private float GetTrueValueFromDisplay(int displayVal, float trueMin, float trueMax)
     {
-        return displayVal * (trueMax - trueMin) / 10 + trueMin;
+        return displayVal * (trueMax - trueMin) / DISPLAY_MAX + trueMin;
 
     }
 }

@@ -232,7 +232,7 @@ public class PolyhedroneMovement : EnemyMovement {
         } else {
             // With the 60 degree beam angle, a 50 distance target gives 50 * 0.5 * 1.35 / 0.866,
             // or about 39 height.
-            heightTarget = (nearTarget ? nearDistanceTarget : farDistanceTarget) * 0.5f * heightAdjust / SIN_60; //Hypotenuse from distance and angle of 60.
+            heightTarget = (nearTarget ? nearDistanceTarget : farDistanceTarget) * SIN_30 * heightAdjust / SIN_60; //Hypotenuse from distance and angle of 60.
         }
 
         float yForce    = heightTarget - transform.localPosition.y;

@@ -49,18 +49,18 @@ public class PowerUpOverlayEffects : MonoBehaviour
             {
 				// Only language 0 and 1 set a clip; any other value replays whatever clip the
 				// source already had.
-				if(DataManager.saveData.language == 0)
+				if(DataManager.saveData.language == (int)LanguageId.English)
 					source.clip = grenadeClip;
-				if(DataManager.saveData.language == 1)
+				if(DataManager.saveData.language == (int)LanguageId.Japanese)
 					source.clip = grenadeClipJP;
 
 				source.Play();
 			}
 			else
             {
-				if(DataManager.saveData.language == 0)
+				if(DataManager.saveData.language == (int)LanguageId.English)
 					source.clip = missileClip;
-				if(DataManager.saveData.language == 1)
+				if(DataManager.saveData.language == (int)LanguageId.Japanese)
 					source.clip = missileClipJP;
 
                 source.Play();

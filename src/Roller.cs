@@ -115,7 +115,7 @@ public class Roller : EnemyBehavior
             {
                 // Side wall check in the current direction; the cooldown stops one wall flipping
                 // it twice.
-                if (Physics.Raycast(transform.position, (horizontalFlipped ? -1 : 1) * Player.Mover.transform.right, out hit, 1f, railLayers))
+                if (Physics.Raycast(transform.position, (horizontalFlipped ? -1 : 1) * Player.Mover.transform.right, out hit, RAIL_COLLISION_DIST, railLayers))
                 {
                     horizontalFlipped = !horizontalFlipped;
 

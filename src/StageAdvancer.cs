@@ -78,7 +78,7 @@ public class StageAdvancer : MonoBehaviour
     {
         transitionAnimator.SetTrigger("FadeOut");
         // Realtime wait, so the 1.75 s fade still completes when Time.timeScale is 0.
-        yield return new WaitForSecondsRealtime(1.75f);
+        yield return new WaitForSecondsRealtime(GameMenu.FADEOUT_TIME);
         asyncLoad.allowSceneActivation = true;
     }
     IEnumerator LoadNextStage(string nextScene, bool allowActivation = false)
@@ -89,7 +89,7 @@ public class StageAdvancer : MonoBehaviour
         {
             transitionAnimator.SetTrigger("FadeOut");
 
-            yield return new WaitForSecondsRealtime(1.75f);
+            yield return new WaitForSecondsRealtime(GameMenu.FADEOUT_TIME);
         }
 
         asyncLoad = SceneManager.LoadSceneAsync(nextScene);

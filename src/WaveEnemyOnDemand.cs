@@ -55,7 +55,7 @@ public class WaveEnemyOnDemand : MonoBehaviour
 
         // Casts a 3-unit sphere 15 units forward from the spot; any hit on the no-spawn layers
         // blocks it.
-        if (Physics.SphereCastNonAlloc(position + spawnOffset, 3f, direction, WaveHandler.spawnOverlaps, 15, WaveHandler.noSpawnMask, QueryTriggerInteraction.Ignore) > 0)
+        if (Physics.SphereCastNonAlloc(position + spawnOffset, WaveHandler.SPAWN_RADIUS, direction, WaveHandler.spawnOverlaps, WaveHandler.AHEAD_CLEAR_DISTANCE, WaveHandler.noSpawnMask, QueryTriggerInteraction.Ignore) > 0)
         {
             // A flippable offset gets one try on the other side before giving up.
             if (enemy.flippableOffset)
@@ -63,7 +63,7 @@ public class WaveEnemyOnDemand : MonoBehaviour
                 normal = -normal;
                 spawnOffset = normal * enemy.spawnOffset.x + up * enemy.spawnOffset.y + direction * enemy.spawnOffset.z;
 
-                if (Physics.SphereCastNonAlloc(position + spawnOffset, 3f, direction, WaveHandler.spawnOverlaps, 15, WaveHandler.noSpawnMask, QueryTriggerInteraction.Ignore) > 0)
+                if (Physics.SphereCastNonAlloc(position + spawnOffset, WaveHandler.SPAWN_RADIUS, direction, WaveHandler.spawnOverlaps, WaveHandler.AHEAD_CLEAR_DISTANCE, WaveHandler.noSpawnMask, QueryTriggerInteraction.Ignore) > 0)
                 {
                     if (failureRepeatInterval >= 0)
                     {
