@@ -81,15 +81,15 @@ namespace Runner
             }
 
             // Either branch ends with a newline, so appended drops stay one path per line.
-            var path = this.Recursive ? string.Join(System.Environment.NewLine, GetFilesAndDirectories(paths).ToArray()) + Environment.NewLine : string.Join(Environment.NewLine, paths) + Environment.NewLine;
+            var pathLines = this.Recursive ? string.Join(System.Environment.NewLine, ExpandToFiles(paths).ToArray()) + Environment.NewLine : string.Join(Environment.NewLine, paths) + Environment.NewLine;
             
             if(this.Additional)
             {
-                this.Text += path;
+                this.Text += pathLines;
             }
             else
             {
-                this.Text = path;
+                this.Text = pathLines;
             }
 
         }
@@ -98,7 +98,7 @@ namespace Runner
         /// Flattens paths into files only, walking folders depth-first; folders themselves are
         /// never listed and paths neither file nor folder are dropped.
         /// </summary>
-        List<string> GetFilesAndDirectories(string[] paths)
+        List<string> ExpandToFiles(string[] paths)
         {
             var list = new List<string>();
             foreach (var path in paths)
@@ -110,9 +110,9 @@ namespace Runner
                 else if (Directory.Exists(path))
                 {
                     var files = Directory.GetFiles(path, "*", SearchOption.TopDirectoryOnly);
-                    list.AddRange(GetFilesAndDirectories(files));
+                    list.AddRange(ExpandToFiles(files));
                     var dirs = Directory.GetDirectories(path, "*", SearchOption.TopDirectoryOnly);
-                    list.AddRange(GetFilesAndDirectories(dirs));
+                    list.AddRange(ExpandToFiles(dirs));
                 }
             }
             return list;

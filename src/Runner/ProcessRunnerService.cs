@@ -202,13 +202,13 @@ namespace Runner
         private string[] getParsedArguments(Script definition, string parametersJsonFileName, string parametersJson) {
             // A parameter named like a built-in placeholder shadows it, since this lookup is
             // checked first.
-            var dic = definition.Parameters.ToDictionary(p => "{" + p.Name + "}", p => p.Value);
+            var parameterValues = definition.Parameters.ToDictionary(p => "{" + p.Name + "}", p => p.Value);
             return definition.Arguments.Select(
                 argument =>
                 {
-                    if (dic.ContainsKey(argument))
+                    if (parameterValues.ContainsKey(argument))
                     {
-                        return (string)dic[argument]?.ToString();
+                        return (string)parameterValues[argument]?.ToString();
                     }
                     else if (argument == "{parametersJsonFileName}")
                     {

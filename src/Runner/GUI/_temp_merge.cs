@@ -235,8 +235,8 @@ namespace Runner.GUI
         }
         public TestSuite FilterSuite(TestSuite masterSuite, FilterCriteria criteria)
         {
-            Runner.Core.TestFinder tf = new Runner.Core.TestFinder(new SystemWrapper.IO.FileWrap(), new DalrotroCore.FileGlobber());
-            return tf.FilterTests(LoadedProject, masterSuite, criteria);
+            Runner.Core.TestFinder finder = new Runner.Core.TestFinder(new SystemWrapper.IO.FileWrap(), new DalrotroCore.FileGlobber());
+            return finder.FilterTests(LoadedProject, masterSuite, criteria);
         }
         public void RunAsync(TestSuite suite, TestExecutionSettings settings)
         {
@@ -251,8 +251,7 @@ namespace Runner.GUI
         }
         private void RunSuiteAsync(object sender, DoWorkEventArgs e)
         {
-            TestSuiteReport report = (TestSuiteReport)this._TestSuiteRunner.RunSuite( _suite, _settings );
-            e.Result = report;
+            e.Result = this._TestSuiteRunner.RunSuite( _suite, _settings );
         }
         private void SuiteExecutionOver(object sender, RunWorkerCompletedEventArgs e)
         {

@@ -133,8 +133,8 @@ namespace Runner.ViewModels
                     // the dereference below.
                     var version = Assembly.GetExecutingAssembly().GetName().Version;
                     #pragma warning disable CS8602
-                    var str = $"{version.Major}.{version.Minor}.{version.Build}.{version.Revision}";
-                    windowsDialogService.Show(languageService.GetString("Version", str), languageService.GetString("ApplicationName"), MessageBoxButton.OK, MessageBoxImage.Information);
+                    var versionText = $"{version.Major}.{version.Minor}.{version.Build}.{version.Revision}";
+                    windowsDialogService.Show(languageService.GetString("Version", versionText), languageService.GetString("ApplicationName"), MessageBoxButton.OK, MessageBoxImage.Information);
                 });
             }
         }

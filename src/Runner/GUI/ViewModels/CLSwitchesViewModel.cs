@@ -59,19 +59,19 @@ namespace Runner.GUI.ViewModels {
         private static void ReorderCommands(Dictionary<string, string[]> switches) {
             // The copy is needed because the original is cleared before the entries are added
             // back.
-            var newHash = new Dictionary<string, string[]>(switches);
+            var copy = new Dictionary<string, string[]>(switches);
             switches.Clear();
             // "arg0" is always present here because the caller checks for it first.
-            switches.Add("arg0", newHash["arg0"]);
-            if (newHash.ContainsKey("run_on_ghost")) { switches.Add("run_on_ghost", newHash["run_on_ghost"]); }
-            if (newHash.ContainsKey("run_on_simulator")) { switches.Add("run_on_simulator", newHash["run_on_simulator"]); }
-            if (newHash.ContainsKey("xml_report")) { switches.Add("xml_report", newHash["xml_report"]); }
-            if (newHash.ContainsKey("glob")) { switches.Add("glob", newHash["glob"]); }
-            if (newHash.ContainsKey("target")) { switches.Add("target", newHash["target"]); }
-            if (newHash.ContainsKey("variant")) { switches.Add("variant", newHash["variant"]); }
-            if (newHash.ContainsKey("platform")) { switches.Add("platform", newHash["platform"]); }
-            if (newHash.ContainsKey("run_selected")) { switches.Add("run_selected", newHash["run_selected"]); }
-            if (newHash.ContainsKey("run")) { switches.Add("run", newHash["run"]); }
+            switches.Add("arg0", copy["arg0"]);
+            if (copy.ContainsKey("run_on_ghost")) { switches.Add("run_on_ghost", copy["run_on_ghost"]); }
+            if (copy.ContainsKey("run_on_simulator")) { switches.Add("run_on_simulator", copy["run_on_simulator"]); }
+            if (copy.ContainsKey("xml_report")) { switches.Add("xml_report", copy["xml_report"]); }
+            if (copy.ContainsKey("glob")) { switches.Add("glob", copy["glob"]); }
+            if (copy.ContainsKey("target")) { switches.Add("target", copy["target"]); }
+            if (copy.ContainsKey("variant")) { switches.Add("variant", copy["variant"]); }
+            if (copy.ContainsKey("platform")) { switches.Add("platform", copy["platform"]); }
+            if (copy.ContainsKey("run_selected")) { switches.Add("run_selected", copy["run_selected"]); }
+            if (copy.ContainsKey("run")) { switches.Add("run", copy["run"]); }
         }
         /// <summary>
         /// Only the first value of each switch is examined.
@@ -95,17 +95,15 @@ namespace Runner.GUI.ViewModels {
                             break;
                         }
                     case "run_on_ghost": {
-                            bool tmp;
                             // Boolean.TryParse accepts "true"/"false" in any case with surrounding
                             // whitespace. Values such as "1" or "yes" are rejected.
-                            if (!Boolean.TryParse(entry.Value[0], out tmp)) {
+                            if (!Boolean.TryParse(entry.Value[0], out _)) {
                                 ShowError("Invalid value ('" + entry.Value[0] + "') for run_on_ghost. Valid values = true/false.");
                             }
                             break;
                         }
                     case "run_on_simulator": {
-                            bool tmp;
-                            if (!Boolean.TryParse(entry.Value[0], out tmp)) {
+                            if (!Boolean.TryParse(entry.Value[0], out _)) {
                                 ShowError("Invalid value ('" + entry.Value[0] + "') for run_on_simulator. Valid values = true/false.");
                             }
                             break;

@@ -50,8 +50,8 @@ namespace Runner.GUI.ViewModels {
         /// </summary>
         public static List<TestReportViewModel> GenerateReportsFromCases(TestCaseReport[] caseReports, string scope) {
             var list = new List<TestReportViewModel>();
-            foreach (var tr in caseReports) {
-                list.Add(new TestReportViewModel(tr, scope + "\\" + tr.TestFunction));
+            foreach (var caseReport in caseReports) {
+                list.Add(new TestReportViewModel(caseReport, scope + "\\" + caseReport.TestFunction));
             }
             return list;
         }
@@ -221,8 +221,7 @@ namespace Runner.GUI.ViewModels {
         private static BitmapImage _simulatorIcon = new BitmapImage(new Uri(_basePath + "Images/32x32/application_xp_terminal.png"));
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
-            string v = (string)value;
-            switch (v) {
+            switch ((string)value) {
                 case "ghost": {
                         return _ghostIcon;
                     }

@@ -476,8 +476,7 @@ namespace Runner.GUI.ViewModels
             // reads it again after ProjectLoaded.
             get 
             { 
-                var temp = from target in CoreServiceDep.LoadedProject.Targets select target.Name;
-                return temp.ToArray();
+                return (from target in CoreServiceDep.LoadedProject.Targets select target.Name).ToArray();
             }
         }
 

@@ -296,10 +296,10 @@ namespace Runner.GUI.ViewModels
             // The path starts at the root name, matching NodeLevel as built in
             // ConstructTreeRecursively. If a segment is missing, the search stops and returns
             // null.
-            string[] splitThese = nameSpace.Split('\\');
+            string[] segments = nameSpace.Split('\\');
             ObservableCollection<TreeNode> currentNodes = TreeStructure;
             TreeNode parentWithRequiredName = null;
-            foreach (string item in splitThese)
+            foreach (string item in segments)
             {
                 parentWithRequiredName = FindNodeInSameLevel(currentNodes, item);
                 if (parentWithRequiredName == null)
@@ -470,7 +470,7 @@ namespace Runner.GUI.ViewModels
                 string[] lines = _file.ReadAllLines(visualStateFileName);
                 // Skips the header lines and the two closing tags written by SaveVisualState; node
                 // lines are read only by position.
-                for (int i = 3, count = lines.Length; i < count - 2; ++i)
+                for (int i = 3; i < lines.Length - 2; ++i)
                 {
                     string line = lines[i];
                     string uniqueName = GetUniqueName(line);
