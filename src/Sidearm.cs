@@ -711,6 +711,7 @@ public class Sidearm : MonoBehaviour
         Handlegun.Actor?.WeaponFireRumble();
 
         Vector3 rayVec = transform.TransformDirection(Vector3.forward);
+        int flakHitCount;
         
         if (Physics.Raycast(firePoint.position, rayVec, out hit, flakEffectiveRange, hitLayerMask, QueryTriggerInteraction.Ignore))
         {
@@ -742,9 +743,13 @@ public class Sidearm : MonoBehaviour
             {
                 lineRenderer.ShowLine(firePoint.position, firePoint.position + rayVec * hit.distance, playeffect);
             }
-        } else if (Physics.SphereCastNonAlloc(firePoint.position + rayVec.normalized * flakArmingRange, flakArmingRadius, rayVec, aimHits, flakEffectiveRange - flakArmingRange, flakTriggerMask, QueryTriggerInteraction.Ignore) > 0) {
+        } else if ((flakHitCount = Physics.SphereCastNonAlloc(firePoint.position + rayVec.normalized * flakArmingRange, flakArmingRadius, rayVec, aimHits, flakEffectiveRange - flakArmingRange, flakTriggerMask, QueryTriggerInteraction.Ignore)) > 0) {
             // Different ray mask. Go off mid-air enemies other than flak. Check in general if they'd be in split's trigger range.
+            // The hits come in no set order, so the nearest one is taken.
             hit = aimHits[0];
+            for (int i = 1; i < flakHitCount; i++) {
+                if (aimHits[i].distance < hit.distance) hit = aimHits[i];
+            }
             // Sphere-cast distance is measured from the shifted start, so flakArmingRange is added
             // back. A hit 20 along the cast with range 5 bursts 25 from the fire point.
             Vector3 explodePos = (firePoint.position + rayVec *
