@@ -32,6 +32,7 @@ public class EnemySpawner : MonoBehaviour{
         yield return new WaitForSeconds(spawnDelay);
         Transform newEnemy = Instantiate(enemy.prefab);
         Follower newEnemyFollower = newEnemy.GetComponent<Follower>();
+        newEnemyFollower.StartDistance = playerFollower.DistanceOnPath + Random.Range(minSpawnDistance, maxSpawnDistance);
         EnemyPartManager partManager = newEnemy.GetComponent<EnemyPartManager>();
         if (partManager != null) {
             partManager.ConfigureByName(enemy.variant, true);

@@ -70,4 +70,21 @@ public class WaveTests : GameTest
             WaveHandler.enemySpawned -= onSpawned;
         }
     }
+
+    [Fact]
+    public void SpawnerPlacesEachEnemyBetweenItsDistancesAheadOfThePlayer()
+    {
+        var stage = Stage.Build();
+        stage.Waves.waves = new EnemyWave[0];
+        stage.Player.follower.gameObject.tag = "MoveArea";
+        var spawner = Stage.Add<EnemySpawner>(stage.Obj("Spawner"));
+        spawner.enemy = stage.Waves.GetComponent<WaveEnemy>();
+        spawner.startingSpawn = 2;
+        stage.Activate();
+        Run(2.1f);
+        float ahead = Player.DistanceOnPath;
+        var spawned = Object.FindObjectsOfType<BasicPartManager>();
+        Assert.Equal(2, spawned.Length);
+        Assert.All(spawned, enemy => Assert.InRange(enemy.GetComponent<Follower>().StartDistance - ahead, 45f, 75f));
+    }
 }
