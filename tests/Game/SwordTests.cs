@@ -19,8 +19,9 @@ public class SwordTests : WeaponsScene
     [Theory]
     [InlineData(5f, 6.4f)]
     [InlineData(12f, 25f)]
-    [InlineData(5f, 6.4f, true)]
-    public void HoldingTheButtonDrawsASwordThatCutsHarderTheFasterItSwings(float speed, float damage, bool throughArmour = false)
+    [InlineData(5f, 6.4f, 0f)]
+    [InlineData(5f, 6.4f, 0.5f)]
+    public void HoldingTheButtonDrawsASwordThatCutsHarderTheFasterItSwings(float speed, float damage, float? secondTarget = null)
     {
         PlayerSword sword = null;
         var stage = Build(s => sword = Sword(s));
@@ -38,11 +39,11 @@ public class SwordTests : WeaponsScene
         hitable.onHit.AddListener(h => hit = h);
         Run(1f / 60f);
         sword.SendMessage("OnTriggerEnter", enemy.AddComponent<SphereCollider>());
-        if (throughArmour)
+        if (secondTarget != null)
         {
-            // An armour plate the sword can't cut, touched after the enemy.
+            // An armour plate the sword can't cut, or a softer target, touched after the enemy.
             var plate = stage.Obj("Plate").AddComponent<Hitable>();
-            plate.sidearmDamageMultiplier = 0f;
+            plate.sidearmDamageMultiplier = secondTarget.Value;
             plate.onHit.AddListener(plate.gameObject.AddComponent<Breakable>().GotHit);
             sword.SendMessage("OnTriggerEnter", plate.gameObject.AddComponent<SphereCollider>());
         }
