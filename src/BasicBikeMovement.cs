@@ -99,7 +99,7 @@ public class BasicBikeMovement : EnemyMovement
 
                 // The bike swerves toward the side it is on relative to the player, using the same
                 // triggers as a side-swipe.
-                if (rightDistance < 0f)
+                if (rightDistance > 0f)
                 {
                     animController.BikeAnimator.SetTrigger("ram_right");
                 }

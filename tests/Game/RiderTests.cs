@@ -17,7 +17,7 @@ public class RiderTests : GameTest
         EnemyScene.Config<BikeConfiguration>(prefab, "plain", 100).skipSpawnAnimation = true;
         stage.Activate();
         Run(0.1f);
-        var bike = Spawn(prefab, "plain", 40f, 5f);
+        var bike = Spawn(prefab, "plain", 40f, -5f);
         var mover = bike.GetComponentInChildren<BasicBikeMovement>();
         var anim = bike.GetComponent<BikePartManager>().animationController;
         Run(0.5f);
@@ -25,7 +25,7 @@ public class RiderTests : GameTest
         Assert.True(mover.enabled);
         Assert.True(bike.GetComponent<Follower>().TargetSpeed < Player.Follower.speed);
 
-        // The aim event from the rider's gun; a quarter second on target starts a swerve to its left, toward the road.
+        // The aim event from the rider's gun; a quarter second on target starts a swerve to its left, away from the rider.
         mover.BeingAimedAt = true;
         Run(0.3f);
         Assert.True(anim.BikeAnimator.GetBool("ram_left"));
