@@ -190,7 +190,7 @@ public class PlayerSword : MonoBehaviour
 
                     if (lastHit.isWeakpoint) isWeakpointHit = true;
 
-                    if (hitDamage > damageAlready && hitDamage > mostDamage)
+                    if (hitDamage > mostDamage)
                     {
                         mostDamaged = lastHit;
                         mostDamage = hitDamage;
