@@ -21,7 +21,7 @@ public class SwordTests : WeaponsScene
     [InlineData(12f, 25f)]
     [InlineData(5f, 6.4f, 0f)]
     [InlineData(5f, 6.4f, 0.5f)]
-    public void HoldingTheButtonDrawsASwordThatCutsHarderTheFasterItSwings(float speed, float damage, float? secondTarget = null)
+    public void HoldingTheButtonDrawsASwordThatCutsHarderTheFasterItSwings(float speed, float damage, float? secondMultiplier = null)
     {
         PlayerSword sword = null;
         var stage = Build(s => sword = Sword(s));
@@ -39,13 +39,13 @@ public class SwordTests : WeaponsScene
         hitable.onHit.AddListener(h => hit = h);
         Run(1f / 60f);
         sword.SendMessage("OnTriggerEnter", enemy.AddComponent<SphereCollider>());
-        if (secondTarget != null)
+        if (secondMultiplier != null)
         {
             // An armour plate the sword can't cut, or a softer target, touched after the enemy.
-            var plate = stage.Obj("Plate").AddComponent<Hitable>();
-            plate.sidearmDamageMultiplier = secondTarget.Value;
-            plate.onHit.AddListener(plate.gameObject.AddComponent<Breakable>().GotHit);
-            sword.SendMessage("OnTriggerEnter", plate.gameObject.AddComponent<SphereCollider>());
+            var second = stage.Obj("Second").AddComponent<Hitable>();
+            second.sidearmDamageMultiplier = secondMultiplier.Value;
+            second.onHit.AddListener(second.gameObject.AddComponent<Breakable>().GotHit);
+            sword.SendMessage("OnTriggerEnter", second.gameObject.AddComponent<SphereCollider>());
         }
         // The swing cuts with the edge: the smear plane stands along the blade and faces the way the edge moves.
         sword.smearObject.localRotation = Quaternion.LookRotation(Vector3.up, Vector3.forward);

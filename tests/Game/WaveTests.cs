@@ -82,9 +82,10 @@ public class WaveTests : GameTest
         spawner.startingSpawn = 2;
         stage.Activate();
         Run(2.1f);
-        float ahead = Player.DistanceOnPath;
+        // The player has ridden on for up to 0.1 s since the spawn, hence the lower bound under 50.
+        float playerDistance = Player.DistanceOnPath;
         var spawned = Object.FindObjectsOfType<BasicPartManager>();
         Assert.Equal(2, spawned.Length);
-        Assert.All(spawned, enemy => Assert.InRange(enemy.GetComponent<Follower>().StartDistance - ahead, 45f, 75f));
+        Assert.All(spawned, enemy => Assert.InRange(enemy.GetComponent<Follower>().StartDistance - playerDistance, 45f, 75f));
     }
 }
